@@ -48,7 +48,7 @@ public class BonusGameOverDialog : MonoBehaviour {
 	
 	public void OnEndGame()
 	{
-		SoundManager.PlaySound((int)SoundManager.SoundEnum.Click);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 		Singleton<GameManager>.Instance.level_select_status = GameManager.LevelSelectStatus.end_bonus_play_status;
 		Singleton<GameManager>.Instance.LoadScene("StartScene", "LevelSelectScene");
 	}
@@ -60,7 +60,7 @@ public class BonusGameOverDialog : MonoBehaviour {
 		// costing a heart.
 		if (GameSetting.heart <= 0)
 		{
-			SoundManager.PlaySound((int)SoundManager.SoundEnum.Click);
+			SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 			Singleton<GameManager>.Instance.level_select_status = GameManager.LevelSelectStatus.retry_bonus_play_status;
 			Singleton<GameManager>.Instance.LoadScene("StartScene", "LevelSelectScene");
 			return;

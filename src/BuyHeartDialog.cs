@@ -78,13 +78,13 @@ public class BuyHeartDialog : MonoBehaviour {
 	
 	public void OnCloseHandler()
 	{
-		SoundManager.PlaySound((int)SoundManager.SoundEnum.Click);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 		HideDialog();
 	}
 	
 	public void OnGetFreeHandler()
 	{
-		SoundManager.PlaySound((int)SoundManager.SoundEnum.Click);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 		// Does nothing when no video ad is ready, leaving the dialog open.
 		if (Singleton<AdManager>.Instance.IsGetAdColonyVideoAds())
 		{

@@ -450,7 +450,7 @@ public class GamePlayManager : MonoBehaviour
 
         // The coroutine polls every frame until the dialog reports a result. It assumes the dialog
         // resets RESULT to None when shown.
-        while (moreMoveDialog.RESULT == MoreMoveDialog.DialogResult.None)
+        while (moreMoveDialog.RESULT == MoreMoveDialog.DialogResult.Waiting)
         {
             yield return null;
         }
@@ -1213,7 +1213,7 @@ public class GamePlayManager : MonoBehaviour
         {
             Flower temp = deletedFlowerObjects[i];
 
-            if (temp.flowerKind == Flower.FlowerKind.normal || temp.flowerKind == Flower.FlowerKind.score || temp.flowerKind == Flower.FlowerKind.coin || temp.flowerKind == Flower.FlowerKind.fairy)
+            if (temp.flowerKind == Flower.FlowerKind.general || temp.flowerKind == Flower.FlowerKind.score || temp.flowerKind == Flower.FlowerKind.coin || temp.flowerKind == Flower.FlowerKind.fairy)
             {
                 
                 LevelTargetElement targetElem = targetPanel.GetTargetPanelPosition(targetPanel.FlowerTypeToGoalType( temp.colorType));
@@ -1557,7 +1557,7 @@ public class GamePlayManager : MonoBehaviour
         Singleton<GameManager>.Instance.UpdateInventoryWithFB();
 
         // Waits until the game-over dialog reports a choice.
-        while (this.gameOverDialog.RESULT == GameOverDialog.DialogResultType.None)
+        while (this.gameOverDialog.RESULT == GameOverDialog.DialogResultType.Wait)
         {
             yield return null;
         }
@@ -1644,7 +1644,7 @@ public class GamePlayManager : MonoBehaviour
 
 
 
-        while (this.gameWinDialog.RESULT == GameWinDialog.DialogResultType.None)
+        while (this.gameWinDialog.RESULT == GameWinDialog.DialogResultType.Wait)
         {
             yield return null;
         }

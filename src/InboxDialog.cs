@@ -50,7 +50,7 @@ public class InboxDialog : MonoBehaviour {
 				GameMail mailInfo = controller.GetMailInfo();
 				
 				
-				if(mailInfo.type == GameMail.MailType.ask_heart)
+				if(mailInfo.type == GameMail.MailType.request_heart)
 				{
 					users_ids.Add(mailInfo.from);
 					Singleton<FacebookManager>.Instance.RemoveMail(mailInfo.id);
@@ -95,7 +95,7 @@ public class InboxDialog : MonoBehaviour {
 			{
 				mailObjectPrefab = Resources.Load<GameObject>("Prefabs/Dialogs/SentMessageItem");
 			}
-			else if(gameMail.type == GameMail.MailType.ask_heart)
+			else if(gameMail.type == GameMail.MailType.request_heart)
 			{
 				mailObjectPrefab = Resources.Load<GameObject>("Prefabs/Dialogs/AskMessageItem");
 			}

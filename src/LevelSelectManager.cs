@@ -325,7 +325,7 @@ public class LevelSelectManager : MonoBehaviour
 						// Locked items and items released elsewhere are never opened, but their
 						// pressed state is still undone.
 						if(selectedItem == clickedItem && clickedItem != null && clickedItem.isLocked == false) {
-							if(selectedItem.levelType == LevelSelectItem.LevelType.normal) {
+							if(selectedItem.levelType == LevelSelectItem.LevelType.general) {
 								selectedItem.OnTouchUp();
 								OnSelectLevel(selectedItem.level);
 								selectedItem = null;
@@ -392,7 +392,7 @@ public class LevelSelectManager : MonoBehaviour
 			
 			StartCoroutine(LevelUpProgress());
 		}
-		else if(Singleton<GameManager>.Instance.level_select_status == GameManager.LevelSelectStatus.levelselect) {
+		else if(Singleton<GameManager>.Instance.level_select_status == GameManager.LevelSelectStatus.enter_status) {
 			status = Status.level_select;
 			LoadLevelPacks(GameSetting.maxLevel);
 			MoveToScrollLevel(GameSetting.curLevel);

@@ -58,7 +58,7 @@ public class MailUIItem : MonoBehaviour {
 			this.friendInfo = friednInfo;
 		}
 		
-		if(MailInfo.type == GameMail.MailType.ask_heart)
+		if(MailInfo.type == GameMail.MailType.request_heart)
 		{
 			infoLabel.text = "Help your friend!";
 		}

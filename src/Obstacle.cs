@@ -12,6 +12,8 @@ public class Obstacle {
 		thistle				= 1,
 		[XmlEnum(Name="rock")]
 		rock					= 2,
+		[XmlEnum(Name="board")]
+		board					= 3,
 	}
 	
 	[XmlAttribute(AttributeName="Col")]
