@@ -31,7 +31,7 @@ namespace UnityEngine
 		public Sprite sprite;
 	}
 
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+	public enum TextureFormat { RGB24 = 3 }
 
 	public class Texture : Object
 	{

@@ -104,19 +104,6 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
-		/// <summary>Sends a message (such as OnApplicationPause) to every live script that has it.</summary>
-		public static void Broadcast(string message, params object[] args)
-		{
-			foreach (MonoBehaviour mb in LiveBehaviours())
-				if (IsLive(mb)) SendMessage(mb, message, args);
-		}
-
-		/// <summary>Every object in the scene, for a host to show.</summary>
-		public static IList<GameObject> SceneObjects()
-		{
-			return objects.FindAll(go => !go.destroyed);
-		}
-
 		/// <summary>Ends every object and coroutine, kept ones too, and forgets the loaded scene.</summary>
 		public static void Reset()
 		{
@@ -424,11 +411,6 @@ namespace UnityEngine
 				if (c != null) return c;
 			}
 			return null;
-		}
-
-		internal static GameObject Find(string name)
-		{
-			return objects.Find(go => !go.destroyed && go.activeInHierarchy && go.name == name);
 		}
 
 		internal static GameObject[] FindGameObjectsWithTag(string tag)

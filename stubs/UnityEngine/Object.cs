@@ -143,20 +143,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public T GetComponentInChildren<T>() where T : class
-		{
-			T found = GetComponent<T>();
-			if (found != null) return found;
-			foreach (Transform child in ownTransform)
-			{
-				found = child.gameObject.GetComponentInChildren<T>();
-				if (found != null) return found;
-			}
-			return null;
-		}
-
-		public static GameObject Find(string name) { return Engine.Find(name); }
-
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.FindGameObjectsWithTag(tag); }
 	}
 
@@ -185,8 +171,6 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : class { return owner.GetComponent<T>(); }
 
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
-
-		public T GetComponentInChildren<T>() where T : class { return owner.GetComponentInChildren<T>(); }
 	}
 
 	public class Behaviour : Component
@@ -225,7 +209,5 @@ namespace UnityEngine
 			}
 			return StartCoroutine((IEnumerator)method.Invoke(this, null));
 		}
-
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 }

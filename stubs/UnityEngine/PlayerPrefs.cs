@@ -15,7 +15,6 @@ namespace UnityEngine
 		class Store
 		{
 			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 		}
 
@@ -50,7 +49,7 @@ namespace UnityEngine
 		public static bool HasKey(string key)
 		{
 			Store s = Data;
-			return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
+			return s.ints.ContainsKey(key) || s.strings.ContainsKey(key);
 		}
 
 		public static int GetInt(string key, int defaultValue)
@@ -59,15 +58,11 @@ namespace UnityEngine
 			return Data.ints.TryGetValue(key, out value) ? value : defaultValue;
 		}
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
-
 		public static string GetString(string key, string defaultValue)
 		{
 			string value;
 			return Data.strings.TryGetValue(key, out value) ? value : defaultValue;
 		}
-
-		public static string GetString(string key) { return GetString(key, string.Empty); }
 
 		public static void SetInt(string key, int value)
 		{
@@ -79,14 +74,6 @@ namespace UnityEngine
 		{
 			Forget(key);
 			Data.strings[key] = value;
-		}
-
-		public static void DeleteAll()
-		{
-			Data.ints.Clear();
-			Data.floats.Clear();
-			Data.strings.Clear();
-			Save();
 		}
 
 		public static void Save()
@@ -101,7 +88,6 @@ namespace UnityEngine
 		static void Forget(string key)
 		{
 			Data.ints.Remove(key);
-			Data.floats.Remove(key);
 			Data.strings.Remove(key);
 		}
 	}

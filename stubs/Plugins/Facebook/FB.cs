@@ -11,7 +11,7 @@ namespace Facebook
 
 	public delegate void HideUnityDelegate(bool isUnityShown);
 
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET, POST }
 }
 
 public class FBResult

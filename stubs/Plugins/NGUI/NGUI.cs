@@ -72,8 +72,6 @@ public class UIToggle : MonoBehaviour
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] bool toggled;
 
-	public static UIToggle current;
-
 	public bool value
 	{
 		get { return toggled; }
@@ -81,10 +79,7 @@ public class UIToggle : MonoBehaviour
 		{
 			if (toggled == value) return;
 			toggled = value;
-			UIToggle previous = current;
-			current = this;
 			EventDelegate.Execute(onChange);
-			current = previous;
 		}
 	}
 }
