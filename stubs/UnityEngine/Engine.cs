@@ -466,7 +466,7 @@ namespace UnityEngine
 			}
 		}
 
-		static MethodInfo FindMessage(Type type, string message, int argCount)
+		internal static MethodInfo FindMessage(Type type, string message, int argCount)
 		{
 			string key = type.FullName + ":" + message + ":" + argCount;
 			MethodInfo method;

@@ -200,8 +200,7 @@ namespace UnityEngine
 		// Starts the coroutine method of this name (private ones too), as the engine does.
 		public Coroutine StartCoroutine(string methodName)
 		{
-			var method = GetType().GetMethod(methodName,
-				System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			var method = Engine.FindMessage(GetType(), methodName, 0);
 			if (method == null)
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started: " + GetType().Name + " has no such method.");

@@ -42,10 +42,11 @@ namespace UnityEngine
 				}
 			}
 
-			Type art = type != typeof(Object) ? type : Engine.ArtType(path);
+			Type registered = Engine.ArtType(path);
+			Type art = type != typeof(Object) ? type : registered;
 			if (art == typeof(Sprite)) return Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
 			if (art == typeof(Texture2D) || art == typeof(Texture)) return new Texture2D(8, 8);
-			if (art == typeof(GameObject) && Engine.ArtType(path) == typeof(GameObject))
+			if (art == typeof(GameObject) && registered == typeof(GameObject))
 				return Engine.BuildAsset(() => new GameObject(Path.GetFileName(path)));
 			return null;
 		}

@@ -54,9 +54,13 @@ namespace UnityEngine
 
 		public Vector3 InverseTransformPoint(Vector3 point)
 		{
-			Vector3 local = Quaternion.Inverse(rotation) * (point - position);
-			Vector3 s = lossyScale;
-			return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
+			return Divide(Quaternion.Inverse(rotation) * (point - position), lossyScale);
+		}
+
+		// Axis by axis; a zero scale gives 0.
+		static Vector3 Divide(Vector3 a, Vector3 b)
+		{
+			return new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
 		}
 
 		public void Translate(Vector3 translation)
@@ -89,8 +93,7 @@ namespace UnityEngine
 			{
 				position = worldPosition;
 				rotation = worldRotation;
-				Vector3 ps = newParent == null ? Vector3.one : newParent.lossyScale;
-				localScaleValue = new Vector3(ps.x == 0 ? 0 : worldScale.x / ps.x, ps.y == 0 ? 0 : worldScale.y / ps.y, ps.z == 0 ? 0 : worldScale.z / ps.z);
+				localScaleValue = Divide(worldScale, newParent == null ? Vector3.one : newParent.lossyScale);
 			}
 			bool isActive = owner.activeInHierarchy;
 			if (!owner.isAsset && wasActive != isActive) Engine.ActiveChanged(owner, isActive);

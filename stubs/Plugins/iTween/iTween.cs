@@ -39,7 +39,8 @@ public class iTween : MonoBehaviour
 		tween.duration = args.ContainsKey("time") ? Convert.ToSingle(args["time"]) : 1f;
 		tween.from = tween.Current();
 		Vector3 end = tween.from;
-		if (args.ContainsKey(kind == "move" ? "position" : "scale")) end = (Vector3)args[kind == "move" ? "position" : "scale"];
+		string key = kind == "move" ? "position" : "scale";
+		if (args.ContainsKey(key)) end = (Vector3)args[key];
 		if (args.ContainsKey("x")) end.x = Convert.ToSingle(args["x"]);
 		if (args.ContainsKey("y")) end.y = Convert.ToSingle(args["y"]);
 		if (args.ContainsKey("z")) end.z = Convert.ToSingle(args["z"]);
