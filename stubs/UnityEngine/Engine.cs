@@ -120,6 +120,12 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
+		/// <summary>The live objects at the top of the scene, those kept across loads too.</summary>
+		public static GameObject[] SceneObjects()
+		{
+			return objects.FindAll(go => !go.destroyed && go.transform.parent == null).ToArray();
+		}
+
 		#endregion
 
 		#region Objects

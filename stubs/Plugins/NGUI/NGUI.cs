@@ -71,7 +71,9 @@ public class UIToggle : MonoBehaviour
 {
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] bool toggled;
+	static bool notifying;
 
+	// A change made by a change handler (such as flipping the toggle back) notifies no one again.
 	public bool value
 	{
 		get { return toggled; }
@@ -79,7 +81,10 @@ public class UIToggle : MonoBehaviour
 		{
 			if (toggled == value) return;
 			toggled = value;
-			EventDelegate.Execute(onChange);
+			if (notifying) return;
+			notifying = true;
+			try { EventDelegate.Execute(onChange); }
+			finally { notifying = false; }
 		}
 	}
 }
