@@ -26,7 +26,7 @@ public class MatchLine {
 		}else if(line_type == LineType.LT_DIAG1){
 			stepCol = 1; stepRow = 1;
 		}else if(line_type == LineType.LT_DIAG2){
-			stepCol = 1; stepRow = -1;
+			stepCol = -1; stepRow = 1;
 		}
 		
 		for(int n=0;n<count;n++){
