@@ -121,10 +121,10 @@ public class Host
 	/// <summary>Moves the pointer to a world point; presses, releases (or neither, a drag) there.</summary>
 	public void Touch(float x, float y, bool? press)
 	{
-		Camera camera = Camera.main;
-		float pixelsPerUnit = Screen.height / (2f * (camera == null ? 5f : camera.orthographicSize));
-		Vector3 eye = camera == null ? Vector3.zero : camera.transform.position;
-		Input.SetMousePosition(new Vector3((x - eye.x) * pixelsPerUnit + Screen.width / 2f, (y - eye.y) * pixelsPerUnit + Screen.height / 2f, 0));
+		// The camera's own screen-to-world mapping, turned round: every scene has a main camera.
+		Vector3 corner = Camera.main.ScreenToWorldPoint(Vector3.zero);
+		float unitsPerPixel = Camera.main.ScreenToWorldPoint(new Vector3(1, 0, 0)).x - corner.x;
+		Input.SetMousePosition(new Vector3((x - corner.x) / unitsPerPixel, (y - corner.y) / unitsPerPixel, 0));
 		if (press.HasValue) Input.SetMouseButton(0, press.Value);
 		Frame();
 	}
