@@ -8,7 +8,7 @@ using UnityEngine;
 /// <summary>
 /// The engine's player: runs frames and turns the user's input into the engine's. One command a
 /// line: click NAME, press X Y, drag X Y, release X Y (world coordinates), key NAME, wait SECONDS,
-/// show, quit.
+/// show [NAME], quit.
 /// </summary>
 public class Host
 {
@@ -52,7 +52,7 @@ public class Host
 			case "release": Touch(Number(words[1]), Number(words[2]), false); break;
 			case "key": Key(words[1]); break;
 			case "wait": Wait(Number(words[1])); break;
-			case "show": Console.Write(Show()); break;
+			case "show": Console.Write(words.Length > 1 ? Show(string.Join(" ", words, 1, words.Length - 1)) : Show()); break;
 			case "quit": Application.Quit(); break;
 			default: Console.WriteLine("Unknown command: " + words[0]); break;
 			}
@@ -93,7 +93,7 @@ public class Host
 
 	/// <summary>
 	/// An NGUI toggle flips and a button runs its click list; anything else with a collider is
-	/// pressed and released at its centre.
+	/// pressed and released at its centre. One frame follows, in which the screen takes it in.
 	/// </summary>
 	public void Click(string name)
 	{
@@ -108,7 +108,6 @@ public class Host
 			Vector3 centre = box.transform.TransformPoint(box.offset);
 			Touch(centre.x, centre.y, true);
 			Touch(centre.x, centre.y, false);
-			return;
 		}
 		else
 		{
@@ -142,6 +141,16 @@ public class Host
 	{
 		var text = new StringBuilder("scene " + Engine.SceneName + "\n");
 		foreach (GameObject root in Engine.SceneObjects()) Show(root, 1, text);
+		return text.ToString();
+	}
+
+	/// <summary>The named active object and what it holds.</summary>
+	public static string Show(string name)
+	{
+		var text = new StringBuilder();
+		GameObject go = Find(name);
+		if (go == null) return "Nothing shown named " + name + "\n";
+		Show(go, 0, text);
 		return text.ToString();
 	}
 

@@ -11,6 +11,7 @@ public static partial class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene("StartScene", BuildStartScene);
+		RegisterLevelSelect();
 	}
 
 	static Camera sceneCamera;

@@ -30,8 +30,8 @@ public class BuyPackageDialog : MonoBehaviour {
 		pack_price_text.text = GameSetting.GetPackagePrice(GameSetting.maxPackage + 1).ToString();
 		
 		int curPack = GameSetting.maxPackage + 1;
-		// Level span of that pack; e.g. pack 3 with 20 levels per pack reads "3 Pack (40-60)".
-		int introLevel = (curPack - 1) * GameSetting.MAX_LEVELS_IN_PACKAGE;
+		// Level span of that pack; e.g. pack 3 with 20 levels per pack reads "3 Pack (41-60)".
+		int introLevel = (curPack - 1) * GameSetting.MAX_LEVELS_IN_PACKAGE + 1;
 		int endLevel = (curPack) * GameSetting.MAX_LEVELS_IN_PACKAGE;
 		pack_title_text.text = curPack.ToString() + " Pack (" + introLevel.ToString() + "-" + endLevel.ToString() + ")";
 	}

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -28,23 +26,13 @@ public class StartSceneTests : GameTest
 	[Fact]
 	public void PlayShowsTheLoadingScreenLoadsTheProfileThenLoadsTheMap()
 	{
-		TextWriter console = Console.Out;
-		var log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			GameSetting.coin = 0;
-			host.Click("playButton");
-			Assert.True(Shown("loginScreen"));
-			host.Wait(8);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
+		GameSetting.coin = 0;
+		host.Click("playButton");
+		Assert.True(Shown("loginScreen"));
+		host.Wait(8);
 		Assert.Equal(200, GameSetting.coin);
-		Assert.False(Shown("loginScreen"));
-		Assert.Contains("'LevelSelectScene'", log.ToString());
+		Assert.Equal("LevelSelectScene", Engine.SceneName);
+		Assert.True(Shown("LevelElem_1"));
 	}
 
 	[Fact]
