@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public static partial class Scenes
 {
-	const float PackHeight = 11;
+	const float MapBottom = -5, PackHeight = 11;
 
 	static void RegisterLevelSelect()
 	{
@@ -100,7 +100,7 @@ public static partial class Scenes
 
 	static LevelPack Pack(int number)
 	{
-		float bottom = -5 + (number - 1) * PackHeight;
+		float bottom = MapBottom + (number - 1) * PackHeight;
 		GameObject go = Make("levelPack" + number, null, 0, bottom);
 		LevelPack pack = go.AddComponent<LevelPack>();
 		pack.levelPackNumber = number;
@@ -131,7 +131,7 @@ public static partial class Scenes
 		GameObject hud = sceneCamera.gameObject;
 		LevelSelectManager manager = Make("LevelSelectManager", null, 0, 0).AddComponent<LevelSelectManager>();
 		for (int i = 0; i < manager.levelPacks.Length; i++) manager.levelPacks[i] = Pack(i + 1);
-		manager.topRange = Make("topRange", null, 0, -5 + manager.levelPacks.Length * PackHeight).transform;
+		manager.topRange = Make("topRange", null, 0, MapBottom + manager.levelPacks.Length * PackHeight).transform;
 		manager.parentPhotoObjects = Make("photos", null, 0, 0);
 
 		HeartBar heartBar = Make("heartBar", hud, -2.3f, 4.4f).AddComponent<HeartBar>();
