@@ -7,7 +7,7 @@ using UnityEngine;
 
 /// <summary>
 /// The engine's player: runs frames and turns the user's input into the engine's. One command a
-/// line: click NAME, press X Y, drag X Y, release X Y (world coordinates), key NAME, wait SECONDS,
+/// line: click NAME, press X Y, drag X Y, release X Y, tap X Y (world coordinates), key NAME, wait SECONDS,
 /// show [NAME], quit.
 /// </summary>
 public class Host
@@ -50,6 +50,7 @@ public class Host
 			case "press": Touch(Number(words[1]), Number(words[2]), true); break;
 			case "drag": Touch(Number(words[1]), Number(words[2]), null); break;
 			case "release": Touch(Number(words[1]), Number(words[2]), false); break;
+			case "tap": Touch(Number(words[1]), Number(words[2]), true); Touch(Number(words[1]), Number(words[2]), false); break;
 			case "key": Key(words[1]); break;
 			case "wait": Wait(Number(words[1])); break;
 			case "show": Console.Write(words.Length > 1 ? Show(string.Join(" ", words, 1, words.Length - 1)) : Show()); break;

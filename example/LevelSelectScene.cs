@@ -76,6 +76,17 @@ public static partial class Scenes
 		return go;
 	}
 
+	/// <summary>A goal panel with a slot for every goal of its one to five layouts.</summary>
+	static TargetPanel Targets(GameObject parent, float x, float y)
+	{
+		TargetPanel panel = Make("targetPanel", parent, x, y).AddComponent<TargetPanel>();
+		GameObject[][] slots = { panel.levelTarget1, panel.levelTarget2, panel.levelTarget3, panel.levelTarget4, panel.levelTarget5 };
+		foreach (GameObject[] layout in slots)
+			for (int i = 0; i < layout.Length; i++)
+				layout[i] = Make("target" + layout.Length + "_" + (i + 1), panel.gameObject, (i - (layout.Length - 1) / 2f) * 1.2f, 0);
+		return panel;
+	}
+
 	/// <summary>A row of the coin or diamond shop, bought through its NGUI button.</summary>
 	static GameObject ShopItemRow(string name)
 	{
@@ -156,12 +167,7 @@ public static partial class Scenes
 		level.levelText = Text("levelText", levelGo, 0, 3.5f);
 		level.starObjects = new GameObject[3];
 		for (int i = 0; i < 3; i++) level.starObjects[i] = Make("star" + (i + 1), levelGo, i - 1, 2.8f);
-		level.target_panel = Make("targetPanel", levelGo, 0, 1.8f).AddComponent<TargetPanel>();
-		GameObject[][] slots = { level.target_panel.levelTarget1, level.target_panel.levelTarget2, level.target_panel.levelTarget3,
-			level.target_panel.levelTarget4, level.target_panel.levelTarget5 };
-		foreach (GameObject[] layout in slots)
-			for (int i = 0; i < layout.Length; i++)
-				layout[i] = Make("target" + layout.Length + "_" + (i + 1), level.target_panel.gameObject, (i - (layout.Length - 1) / 2f) * 1.2f, 0);
+		level.target_panel = Targets(levelGo, 0, 1.8f);
 		level.scoreText = Text("scoreText", levelGo, 0, 1);
 		level.coinText = Text("luckyBoxPrice", levelGo, -1.5f, -0.4f);
 		level.errorText = Text("errorText", levelGo, 0, 0);

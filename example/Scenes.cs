@@ -12,6 +12,7 @@ public static partial class Scenes
 	{
 		Engine.RegisterScene("StartScene", BuildStartScene);
 		RegisterLevelSelect();
+		RegisterPlay();
 	}
 
 	static Camera sceneCamera;

@@ -110,8 +110,8 @@ public class LevelSelectSceneTests : GameTest
 		host.Click("LevelElem_5");
 		Assert.False(Shown("levelSelectDialog"));
 
-		host.Click("LevelElem_1");
-		Assert.Equal("Level 1", Text("levelText"));
+		host.Click("LevelElem_2");
+		Assert.Equal("Level 2", Text("levelText"));
 		Assert.Equal(LevelManager.Instance().levelData.scoreGoal.goalValue.ToString(), Text("scoreText"));
 		Assert.Equal(2, LevelSelectManager.Instance.levelSelectDialog.starObjects.Count(star => star.activeSelf));
 		host.Click("closePlayDialogButton");
@@ -129,7 +129,6 @@ public class LevelSelectSceneTests : GameTest
 	[Fact]
 	public void PlaySpendsAHeartAndLoadsThePlayScene()
 	{
-		ExpectScene("PlayScene");
 		Enter();
 		host.Click("LevelElem_1");
 		host.Click("playButton");
