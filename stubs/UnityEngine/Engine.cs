@@ -75,6 +75,8 @@ namespace UnityEngine
 		/// <summary>Runs one frame of deltaTime game seconds.</summary>
 		public static void Step(float deltaTime)
 		{
+			// What the host did between frames (a click, a load) ended the last frame: its destroys land first.
+			FlushDestroyed();
 			Frame++;
 			Time.Advance(deltaTime);
 
