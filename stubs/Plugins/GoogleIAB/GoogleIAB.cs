@@ -1,19 +1,33 @@
 // Stand-in for the Google Play in-app billing plug-in. No store is here, so no purchase is paid:
-// Purchase answers that the purchase was cancelled.
+// Purchase answers that the purchase was cancelled. Only a test's own call to PayNextPurchase has
+// the next purchase answered as paid; nothing in the game or the example calls it.
 using System;
 
 public class GoogleIAB
 {
 	private static readonly GoogleIAB instance = new GoogleIAB();
+	private bool payNext;
 
 	public static GoogleIAB Instance()
 	{
 		return instance;
 	}
 
+	/// <summary>For a test only: the next purchase is answered as paid, with its receipt.</summary>
+	public void PayNextPurchase()
+	{
+		payNext = true;
+	}
+
 	public void Purchase(string sku)
 	{
-		GoogleIABAgent.PurchaseCancelled(sku);
+		if (!payNext)
+		{
+			GoogleIABAgent.PurchaseCancelled(sku);
+			return;
+		}
+		payNext = false;
+		GoogleIABAgent.PurchaseCompleted(new GoogleIABReceipt { sku = sku, purchaseTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
 	}
 }
 
@@ -48,5 +62,10 @@ public static class GoogleIABAgent
 	internal static void PurchaseCancelled(string sku)
 	{
 		if (OnPurchaseCancelled != null) OnPurchaseCancelled(sku);
+	}
+
+	internal static void PurchaseCompleted(GoogleIABReceipt receipt)
+	{
+		if (OnPurchaseCompleted != null) OnPurchaseCompleted(receipt);
 	}
 }
