@@ -12,6 +12,7 @@ public static partial class Scenes
 	{
 		Engine.RegisterScene("StartScene", BuildStartScene);
 		RegisterLevelSelect();
+		Engine.RegisterPrefab("Prefabs/GameEnv/Dialog/PurchaseDialog", () => Shop("PurchaseDialog", null, ShopItem.ItemType.coin, null).gameObject);
 	}
 
 	static Camera sceneCamera;
