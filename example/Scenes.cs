@@ -13,6 +13,7 @@ public static partial class Scenes
 		Engine.RegisterScene("StartScene", BuildStartScene);
 		RegisterLevelSelect();
 		RegisterPlay();
+		Engine.RegisterPrefab("Prefabs/GameEnv/Dialog/PurchaseDialog", () => Shop("PurchaseDialog", null, ShopItem.ItemType.coin, null).gameObject);
 	}
 
 	static Camera sceneCamera;
