@@ -7,7 +7,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts with an empty engine and PlayerPrefs in a folder of its own.
+/// Each test starts with an empty engine, no one signed in and PlayerPrefs in a folder of its own.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -17,6 +17,7 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable(PlayerPrefs.FolderVariable, prefsFolder);
 		Engine.Reset();
+		FB.Reset();
 	}
 
 	protected static GameManager Game
