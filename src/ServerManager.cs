@@ -5,7 +5,7 @@ using Facebook.MiniJSON;
 
 public class ServerManager : Singleton<ServerManager>
 {
-    private string server_url = "http://games.example/PickFlowerGame/pickflower.php";
+    public string server_url = "http://games.example/PickFlowerGame/pickflower.php";
 
     public delegate void ServerManagerDelegate(string result);
 
