@@ -314,7 +314,7 @@ public class FacebookManager : Singleton<FacebookManager>
 		string jsonData = CreateLoginRegisterJsonData();
 		Util.Log ("Sending JSON data for login = " + jsonData);
 		isWaitingFlags["update_all_info"] = true;
-		yield return StartCoroutine(ServerManager.Instance.UpdateAllInfo(jsonData,ServerLoginCallback));
+		yield return StartCoroutine(ServerManager.Instance.UpdateAllInfo(jsonData,UpdateAllInfoCallBack));
 	}
 	
 	private void UpdateAllInfoCallBack(string result)
@@ -786,7 +786,7 @@ public class FacebookManager : Singleton<FacebookManager>
 		string url = string.Format("/{0}/picture", facebookID);
 		string query = (width == null ? string.Empty : "&width=" + width.ToString()) + (height == null ? string.Empty : "&height=" + height.ToString()) + (type == null ? string.Empty : "&type=" + type) + "&redirect=false";
 		if(query != string.Empty)
-			url = url + "?g" + query;
+			url = url + "?" + query.Substring(1);
 		return url;
 	}
 	
