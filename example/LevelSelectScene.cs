@@ -128,6 +128,7 @@ public static partial class Scenes
 	static void BuildLevelSelectScene()
 	{
 		MakeCamera();
+		PlaceServerManager();
 		GameObject hud = sceneCamera.gameObject;
 		LevelSelectManager manager = Make("LevelSelectManager", null, 0, 0).AddComponent<LevelSelectManager>();
 		for (int i = 0; i < manager.levelPacks.Length; i++) manager.levelPacks[i] = Pack(i + 1);
@@ -203,6 +204,7 @@ public static partial class Scenes
 
 		manager.purchaseDiamondDialog = Shop("purchaseDiamondDialog", hud, ShopItem.ItemType.diamond, null);
 		manager.purchaseCoinDialog = Shop("purchaseCoinDialog", hud, ShopItem.ItemType.coin, manager.purchaseDiamondDialog);
+		BuildSocialDialogs(manager, hud);
 	}
 
 	static PurchaseDialog Shop(string name, GameObject parent, ShopItem.ItemType type, PurchaseDialog extra)

@@ -12,6 +12,7 @@ public static partial class Scenes
 	{
 		Engine.RegisterScene("StartScene", BuildStartScene);
 		RegisterLevelSelect();
+		RegisterSocial();
 	}
 
 	static Camera sceneCamera;
@@ -61,6 +62,7 @@ public static partial class Scenes
 	static void BuildStartScene()
 	{
 		MakeCamera();
+		PlaceServerManager();
 		StartSceneManager manager = Make("StartSceneManager", null, 0, 0).AddComponent<StartSceneManager>();
 		GameObject ui = Make("UI", null, 0, 0);
 		manager.playButton = Button("playButton", ui, 0, 0);
