@@ -14,6 +14,7 @@ public static partial class Scenes
 		RegisterLevelSelect();
 		RegisterPlay();
 		Engine.RegisterPrefab("Prefabs/GameEnv/Dialog/PurchaseDialog", () => Shop("PurchaseDialog", null, ShopItem.ItemType.coin, null).gameObject);
+		RegisterSocial();
 	}
 
 	static Camera sceneCamera;
@@ -63,6 +64,7 @@ public static partial class Scenes
 	static void BuildStartScene()
 	{
 		MakeCamera();
+		PlaceServerManager();
 		StartSceneManager manager = Make("StartSceneManager", null, 0, 0).AddComponent<StartSceneManager>();
 		GameObject ui = Make("UI", null, 0, 0);
 		manager.playButton = Button("playButton", ui, 0, 0);
