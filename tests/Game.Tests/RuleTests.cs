@@ -23,11 +23,7 @@ public class RuleTests : GameTest
 
 	public RuleTests()
 	{
-		foreach (Flower.FlowerKind kind in Enum.GetValues(typeof(Flower.FlowerKind)))
-			foreach (Flower.ColorType color in Enum.GetValues(typeof(Flower.ColorType)))
-				Engine.RegisterPrefab("Prefabs/FlowerPrefab/" + kind + "_" + color, () => new GameObject("flower").AddComponent<FlowerObject>().gameObject);
-		foreach (Obstacle.ObStacleType type in Enum.GetValues(typeof(Obstacle.ObStacleType)))
-			Engine.RegisterPrefab("Prefabs/ObstaclePrefab/" + type, () => new GameObject("obstacle").AddComponent<ObstacleObject>().gameObject);
+		Scenes.Register();
 		view = new GameObject("board").AddComponent<GameBoardView>();
 		view.flowerContainer = new GameObject("flowers");
 		view.obstacleContainer = new GameObject("obstacles");
