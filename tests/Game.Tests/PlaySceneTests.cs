@@ -5,89 +5,23 @@ using Xunit;
 
 /// <summary>
 /// A level played in the play scene as the example builds it, entered from the map and driven by
-/// the example's own input. Level 1 lays out four lines of one colour, each short of its fourth
-/// flower at column 6, and plants nothing; level 2 plants flowers after a move without a line.
+/// the example's own input (LevelPlayer). Level 2 plants flowers after a move without a line.
 /// </summary>
 public class PlaySceneTests : GameTest
 {
 	readonly Host host = new Host(false);
+	readonly LevelPlayer player;
 
 	public PlaySceneTests()
 	{
 		Scenes.Register();
 		Game.LoadProfileDataFromLocal();
+		player = new LevelPlayer(host);
 	}
 
 	static GamePlayManager Play
 	{
-		get { return GamePlayManager.Instance; }
-	}
-
-	/// <summary>From the map: the level's dialog, then its play button, then frames until play starts.</summary>
-	void Start(int level, bool untilPlay = true)
-	{
-		GameSetting.maxLevel = System.Math.Max(GameSetting.maxLevel, level);
-		Game.level_select_status = GameManager.LevelSelectStatus.enter_status;
-		Engine.LoadScene("LevelSelectScene");
-		host.Frame();
-		host.Click("LevelElem_" + level);
-		host.Click("playButton");
-		host.Frame();
-		if (untilPlay) Settle();
-	}
-
-	/// <summary>Frames until the level has loaded and a move, an item or a dialog has played out.</summary>
-	void Settle()
-	{
-		GamePlayManager.GAME_STATE[] busy = { GamePlayManager.GAME_STATE.GS_LOADLEVEL, GamePlayManager.GAME_STATE.GS_TUTORIAL,
-			GamePlayManager.GAME_STATE.GS_RULE_APPLY, GamePlayManager.GAME_STATE.GS_RULE_ITEM_APPLY };
-		for (int i = 0; i < 600 && (busy.Contains(Play.state) || GamePlaySetting.isItemApplying); i++)
-			host.Frame();
-	}
-
-	/// <summary>The middle of a cell in world coordinates.</summary>
-	static Vector3 Cell(int col, int row)
-	{
-		Vector2 foot = FlowerObject.GetCellPosition(col, row);
-		return Play.gameBoardView.flowerContainer.transform.TransformPoint(new Vector3(foot.x, foot.y + 0.45f, 0));
-	}
-
-	void Tap(int col, int row)
-	{
-		Vector3 at = Cell(col, row);
-		host.Touch(at.x, at.y, true);
-		host.Touch(at.x, at.y, false);
-	}
-
-	void Move(int fromCol, int fromRow, int toCol, int toRow)
-	{
-		Tap(fromCol, fromRow);
-		Tap(toCol, toRow);
-		Settle();
-	}
-
-	/// <summary>Level 1's pink flower steps down and up column 6 until the moves are spent.</summary>
-	void SpendMoves()
-	{
-		for (int i = 0; i < 30 && GamePlaySetting.play_move_count > 0 && Play.state == GamePlayManager.GAME_STATE.GS_PLAY; i++)
-		{
-			if (Flower(6, 6) != null) Move(6, 6, 6, 5);
-			else Move(6, 5, 6, 6);
-		}
-		host.Wait(2);
-	}
-
-	/// <summary>Three lines: red, white and yellow.</summary>
-	void MeetLevel1Goals()
-	{
-		Move(6, 0, 3, 0);
-		Move(6, 2, 3, 2);
-		Move(6, 4, 3, 4);
-	}
-
-	static FlowerObject Flower(int col, int row)
-	{
-		return GamePlaySetting.gameBoard.GetCell(col, row).flowerObject;
+		get { return LevelPlayer.Play; }
 	}
 
 	/// <summary>The panel's colour goal.</summary>
@@ -114,7 +48,7 @@ public class PlaySceneTests : GameTest
 	[Fact]
 	public void LevelStartsWithItsSubTargetsThenShowsItsBoardGoalsAndLimit()
 	{
-		Start(4, false);
+		player.Start(4, false);
 		Assert.True(Shown("levelSubTargetDialog"));
 		Assert.Equal("Please remove all grasses.", Text(Play.levelSubDialog.gameObject, "description"));
 		Assert.NotEqual(GamePlayManager.GAME_STATE.GS_PLAY, Play.state);
@@ -137,48 +71,48 @@ public class PlaySceneTests : GameTest
 	[Fact]
 	public void AFlowerMovesToAReachableEmptyCellByTapOrDragAndAnUnreachableCellIsMarkedAndRefused()
 	{
-		Start(1);
-		Move(6, 6, 5, 1);
-		Assert.NotNull(Flower(5, 1));
-		Assert.Null(Flower(6, 6));
+		player.Start(1);
+		player.Move(6, 6, 5, 1);
+		Assert.NotNull(LevelPlayer.Flower(5, 1));
+		Assert.Null(LevelPlayer.Flower(6, 6));
 		Assert.Equal(9, GamePlaySetting.play_move_count);
 
 		// (6,1) is now walled in by red, white and pink.
-		Tap(0, 0);
+		player.Tap(0, 0);
 		Assert.True(Play.markerContainer.transform.childCount > 0);
-		Tap(6, 1);
-		Settle();
-		Assert.Null(Flower(6, 1));
-		Assert.NotNull(Flower(0, 0));
+		player.Tap(6, 1);
+		player.Settle();
+		Assert.Null(LevelPlayer.Flower(6, 1));
+		Assert.NotNull(LevelPlayer.Flower(0, 0));
 		Assert.Equal(0, Play.markerContainer.transform.childCount);
 		Assert.Equal(9, GamePlaySetting.play_move_count);
 
-		Vector3 from = Cell(6, 2), over = Cell(5, 3), to = Cell(5, 4);
+		Vector3 from = LevelPlayer.Cell(6, 2), over = LevelPlayer.Cell(5, 3), to = LevelPlayer.Cell(5, 4);
 		host.Touch(from.x, from.y, true);
 		host.Touch(over.x, over.y, null);
 		host.Touch(to.x, to.y, null);
 		Assert.True(Play.pathMarkerContainer.transform.childCount > 0);
 		host.Touch(to.x, to.y, false);
-		Settle();
-		Assert.NotNull(Flower(5, 4));
-		Assert.Null(Flower(6, 2));
+		player.Settle();
+		Assert.NotNull(LevelPlayer.Flower(5, 4));
+		Assert.Null(LevelPlayer.Flower(6, 2));
 		Assert.Equal(8, GamePlaySetting.play_move_count);
 	}
 
 	[Fact]
 	public void ALineOfOneColourIsPickedScoredAndCountedTowardsItsGoalAndLinesInARowMakeACombo()
 	{
-		Start(1);
-		Move(6, 0, 3, 0);
-		Assert.Null(Flower(0, 0));
-		Assert.Null(Flower(3, 0));
+		player.Start(1);
+		player.Move(6, 0, 3, 0);
+		Assert.Null(LevelPlayer.Flower(0, 0));
+		Assert.Null(LevelPlayer.Flower(3, 0));
 		Assert.Equal(40, GamePlaySetting.play_score);
 		Assert.Equal("40/105", Play.scoreProgressBar.scoreValue.text);
-		Assert.Equal(4, GamePlaySetting.GetFlowerCount(global::Flower.ColorType.red));
+		Assert.Equal(4, GamePlaySetting.GetFlowerCount(Flower.ColorType.red));
 		Assert.True(Goal().completeCheck.activeSelf);
 		Assert.False(Play.currentCombo.gameObject.activeSelf);
 
-		Move(6, 2, 3, 2);
+		player.Move(6, 2, 3, 2);
 		Assert.Equal(80, GamePlaySetting.play_score);
 		Assert.Equal("x2", Play.currentCombo.text);
 		Assert.True(Play.currentCombo.gameObject.activeSelf);
@@ -188,9 +122,9 @@ public class PlaySceneTests : GameTest
 	[Fact]
 	public void AMoveWithoutALinePlantsNewFlowers()
 	{
-		Start(2);
+		player.Start(2);
 		int flowers = GamePlaySetting.gameBoard.GetFlowerCount();
-		Move(3, 0, 3, 1);
+		player.Move(3, 0, 3, 1);
 		Assert.Equal(flowers + GamePlaySetting.appearCount, GamePlaySetting.gameBoard.GetFlowerCount());
 		Assert.Equal(flowers + GamePlaySetting.appearCount, Play.gameBoardView.flowerContainer.transform.childCount);
 		Assert.Equal(0, GamePlaySetting.play_score);
@@ -202,15 +136,15 @@ public class PlaySceneTests : GameTest
 	[InlineData("exitButton")]
 	public void MetGoalsShowTheCompleteDialogThenHeroModeUntilTheMovesEndThenTheWinWhoseButtonsReturnToTheMap(string button)
 	{
-		Start(1);
-		MeetLevel1Goals();
+		player.Start(1);
+		player.MeetLevel1Goals();
 		host.Frame();
 		Assert.True(Shown("levelCompleteDialog"));
 		Assert.True(GamePlaySetting.isHeroMode);
 		host.Wait(4.5f);
 		Assert.False(Shown("levelCompleteDialog"));
 
-		SpendMoves();
+		player.SpendMoves();
 		host.Wait(4);
 		GameObject win = Play.gameWinDialog.gameObject;
 		Assert.True(win.activeSelf);
@@ -237,8 +171,8 @@ public class PlaySceneTests : GameTest
 	[InlineData("exitButton")]
 	public void MovesSpentWithGoalsUnmetOfferMoreMovesForDiamondsThenTheGameOverWithGoalsMetAndMissed(string button)
 	{
-		Start(1);
-		SpendMoves();
+		player.Start(1);
+		player.SpendMoves();
 		GameObject more = Play.moreMoveDialog.gameObject;
 		Assert.True(more.activeSelf);
 		Assert.Equal(MoreMoveDialog.EXTRA_MOVE_TEXT, Text(more, "message"));
@@ -250,9 +184,9 @@ public class PlaySceneTests : GameTest
 		Assert.Equal(9, GameSetting.diamond);
 
 		// Too few diamonds: Play On is disabled and nothing is bought.
-		Move(6, 0, 3, 0);
+		player.Move(6, 0, 3, 0);
 		GameSetting.diamond = 0;
-		SpendMoves();
+		player.SpendMoves();
 		Assert.Equal("4", Text(more, "price"));
 		host.Click("playOnButton");
 		host.Wait(1.5f);
@@ -281,15 +215,15 @@ public class PlaySceneTests : GameTest
 	{
 		GameSetting.coin = 1000;
 		while (GameSetting.GetItemCount(GameItem.ItemType.scissor_flower) > 0) GameSetting.UseItem(GameItem.ItemType.scissor_flower);
-		Start(2);
-		Move(3, 0, 3, 1);
+		player.Start(2);
+		player.Move(3, 0, 3, 1);
 		int flowers = GamePlaySetting.gameBoard.GetFlowerCount();
-		Vector3 button = Host.Find("item1").transform.position, target = Cell(5, 0);
+		Vector3 button = Host.Find("item1").transform.position, target = LevelPlayer.Cell(5, 0);
 		host.Touch(button.x, button.y, true);
 		host.Touch(target.x, target.y, null);
 		host.Touch(target.x, target.y, false);
-		Settle();
-		Assert.Null(Flower(5, 0));
+		player.Settle();
+		Assert.Null(LevelPlayer.Flower(5, 0));
 		Assert.Equal(flowers - 1, GamePlaySetting.gameBoard.GetFlowerCount());
 		Assert.Equal(4, GameSetting.GetItemCount(GameItem.ItemType.remove_one_flower));
 
@@ -308,17 +242,17 @@ public class PlaySceneTests : GameTest
 	[Fact]
 	public void AnItemThatHitsNothingOrIsDroppedOffTheBoardIsNotSpent()
 	{
-		Start(2);
-		Move(3, 0, 3, 1);
+		player.Start(2);
+		player.Move(3, 0, 3, 1);
 		Vector3 button = Host.Find("item1").transform.position;
 		GameCell free = Enumerable.Range(0, 49).Select(i => GamePlaySetting.gameBoard.GetCell(i % 7, i / 7)).First(cell => cell.flowerObject == null);
-		Vector3 empty = Cell(free.col, free.row);
+		Vector3 empty = LevelPlayer.Cell(free.col, free.row);
 		host.Touch(button.x, button.y, true);
 		host.Touch(empty.x, empty.y, false);
-		Settle();
+		player.Settle();
 		host.Touch(button.x, button.y, true);
 		host.Touch(0, 4.5f, false);
-		Settle();
+		player.Settle();
 		Assert.Equal(5, GameSetting.GetItemCount(GameItem.ItemType.remove_one_flower));
 		Assert.Null(Object.FindObjectOfType<GameItemMoving>());
 	}
@@ -326,12 +260,12 @@ public class PlaySceneTests : GameTest
 	[Fact]
 	public void PauseByButtonOrEscapeStopsPlayMutesAndResumesOrExitsToTheMap()
 	{
-		Start(1);
+		player.Start(1);
 		host.Key("escape");
 		Assert.True(Shown("pauseDialog"));
 		Assert.True(GamePlaySetting.isPaused);
-		Tap(6, 0);
-		Tap(3, 0);
+		player.Tap(6, 0);
+		player.Tap(3, 0);
 		Assert.Equal(10, GamePlaySetting.play_move_count);
 
 		host.Click("musicMuteButton");
@@ -352,7 +286,7 @@ public class PlaySceneTests : GameTest
 	[Fact]
 	public void ATimedLevelCountsDownAndAtZeroOffersMoreTimeForDiamonds()
 	{
-		Start(5);
+		player.Start(5);
 		Assert.Equal("TIME", Play.limitType.text);
 		Assert.InRange(GamePlaySetting.play_time_remind, 1, LevelManager.Instance().levelData.timeLimit * 1000);
 		GamePlaySetting.play_time_remind = 0;

@@ -164,23 +164,25 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Equal(0, scroll.localPosition.x, 3);
 	}
 
-	/// <summary>What GamePlayManager.GameWinnerAction calls on a win, its scene aside.</summary>
 	[Fact]
-	public void WinningPostsTheScoreAndUpdatesTheServer()
+	public void WinningALevelPostsTheScoreUpdatesTheServerAndTheWinIsShared()
 	{
 		LogIn(Ann);
-		GameSetting.curLevel = 1;
-		LevelManager.Instance().LoadLevelData(1);
-		GamePlaySetting.play_score = 700;
-		GameSetting.IncreaseLevel();
-		Game.UpdateWhenGameWin(1);
-		Until(() => !Singleton<FacebookManager>.Instance.isWaitingFlags["update_all_info"]);
+		var player = new LevelPlayer(host);
+		player.Start(1);
+		player.MeetLevel1Goals();
+		host.Wait(4.5f);
+		player.SpendMoves();
+		Until(() => Shown("gameWinDialog") && !Singleton<FacebookManager>.Instance.isWaitingFlags["update_all_info"]);
 
 		Assert.Contains("API POST me/scores score=2", FB.requests);
 		JsonNode user = User(Ann);
 		Assert.Equal("2", user["max_level"].ToString());
-		Assert.Equal("700", user["records"].AsArray().First(record => record["level"].ToString() == "1")["score"].ToString());
-		Assert.Equal(700, GameSetting.ConstructLeaderboardList(1)[0].Score);
+		Assert.Equal("120", user["records"].AsArray().First(record => record["level"].ToString() == "1")["score"].ToString());
+
+		host.Click("shareButton");
+		Assert.Contains(FB.requests, request => request.StartsWith("Feed Pick Flower"));
+		Assert.Contains("API POST me/photos", FB.requests);
 	}
 
 	[Fact]
@@ -248,7 +250,7 @@ public class SocialTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void InvitingFriendsAndSharingAWinReachTheSignInService()
+	public void InvitingFriendsReachesTheSignInService()
 	{
 		LogIn(Ann);
 		EnterMap();
@@ -256,12 +258,6 @@ public class SocialTests : GameTest, IDisposable
 		// Entering the map logged in invites once a day too.
 		Assert.Equal(2, FB.requests.Count(request => request.StartsWith("AppRequest to 1002,1003,1004: Play PickFlower")));
 		Assert.False(Game.isDisableLevelSelect);
-
-		// GameWinDialog.ShareFacebook: a feed post and a screenshot to the user's photos.
-		Singleton<FacebookManager>.Instance.FBShare();
-		host.Frame();
-		Assert.Contains(FB.requests, request => request.StartsWith("Feed Pick Flower"));
-		Assert.Contains("API POST me/photos", FB.requests);
 	}
 
 	[Fact]
