@@ -50,7 +50,7 @@ public class Host
 			case "press": Touch(Number(words[1]), Number(words[2]), true); break;
 			case "drag": Touch(Number(words[1]), Number(words[2]), null); break;
 			case "release": Touch(Number(words[1]), Number(words[2]), false); break;
-			case "tap": Touch(Number(words[1]), Number(words[2]), true); Touch(Number(words[1]), Number(words[2]), false); break;
+			case "tap": Tap(Number(words[1]), Number(words[2])); break;
 			case "key": Key(words[1]); break;
 			case "wait": Wait(Number(words[1])); break;
 			case "show": Console.Write(words.Length > 1 ? Show(string.Join(" ", words, 1, words.Length - 1)) : Show()); break;
@@ -107,8 +107,7 @@ public class Host
 		else if (box != null)
 		{
 			Vector3 centre = box.transform.TransformPoint(box.offset);
-			Touch(centre.x, centre.y, true);
-			Touch(centre.x, centre.y, false);
+			Tap(centre.x, centre.y);
 		}
 		else
 		{
@@ -127,6 +126,13 @@ public class Host
 		Input.SetMousePosition(new Vector3((x - corner.x) / unitsPerPixel, (y - corner.y) / unitsPerPixel, 0));
 		if (press.HasValue) Input.SetMouseButton(0, press.Value);
 		Frame();
+	}
+
+	/// <summary>A press and a release at a world point, a frame each.</summary>
+	public void Tap(float x, float y)
+	{
+		Touch(x, y, true);
+		Touch(x, y, false);
 	}
 
 	/// <summary>Holds a key for one frame.</summary>

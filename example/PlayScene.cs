@@ -24,14 +24,14 @@ public static partial class Scenes
 				Engine.RegisterPrefab("Prefabs/FlowerPrefab/" + name, () => FlowerPiece(name));
 			}
 			string marker = color + "_marker";
-			Engine.RegisterPrefab("Prefabs/GameEnv/Play/" + marker, () => Make(marker, null, 0, 0).AddComponent<PathMarker>().gameObject);
+			Engine.RegisterPrefab("Prefabs/GameEnv/Play/" + marker, () => Piece<PathMarker>(marker));
 			foreach (string kind in new[] { "bomb_", "pollen_sac_" })
-				Engine.RegisterPrefab("Prefabs/GameEnv/Play/" + kind + marker, () => Make(kind + marker, null, 0, 0).AddComponent<PathMarker>().gameObject);
+				Engine.RegisterPrefab("Prefabs/GameEnv/Play/" + kind + marker, () => Piece<PathMarker>(kind + marker));
 			Engine.RegisterPrefab("Prefabs/FlowerPrefab/effect_" + color, () => Make("effect_" + color, null, 0, 0));
 		}
 		foreach (Obstacle.ObStacleType type in Enum.GetValues(typeof(Obstacle.ObStacleType)))
-			Engine.RegisterPrefab("Prefabs/ObstaclePrefab/" + type, () => Make(type.ToString(), null, 0, 0).AddComponent<ObstacleObject>().gameObject);
-		Engine.RegisterPrefab("Prefabs/GameEnv/Play/UnReachMarker", () => Make("UnReachMarker", null, 0, 0).AddComponent<UnReachedMarker>().gameObject);
+			Engine.RegisterPrefab("Prefabs/ObstaclePrefab/" + type, () => Piece<ObstacleObject>(type.ToString()));
+		Engine.RegisterPrefab("Prefabs/GameEnv/Play/UnReachMarker", () => Piece<UnReachedMarker>("UnReachMarker"));
 		Engine.RegisterPrefab("Prefabs/Effect/ScoreEffectPanel", ScoreEffectPanel);
 		foreach (GameItem.ItemType item in playItems)
 			Engine.RegisterPrefab("Prefabs/ItemPrefab/" + item + "_move", () => ItemMoving(item + "_move"));
@@ -41,6 +41,12 @@ public static partial class Scenes
 			Engine.RegisterPrefab("Prefabs/LevelTargetElem/" + type + "_elem", () => TargetElem(targetType, "_elem"));
 			Engine.RegisterPrefab("Prefabs/LevelTargetElem/" + type + "_elem1", () => TargetElem1(targetType));
 		}
+	}
+
+	/// <summary>A board piece that is its one script and no more.</summary>
+	static GameObject Piece<T>(string name) where T : Component
+	{
+		return Make(name, null, 0, 0).AddComponent<T>().gameObject;
 	}
 
 	/// <summary>A flower of one kind and colour: its selection marks and its coin and plus labels.</summary>

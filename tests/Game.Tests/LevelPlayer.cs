@@ -52,8 +52,7 @@ public class LevelPlayer
 	public void Tap(int col, int row)
 	{
 		Vector3 at = Cell(col, row);
-		host.Touch(at.x, at.y, true);
-		host.Touch(at.x, at.y, false);
+		host.Tap(at.x, at.y);
 	}
 
 	public void Move(int fromCol, int fromRow, int toCol, int toRow)
