@@ -16,6 +16,7 @@ public static partial class Scenes
 	static void RegisterPlay()
 	{
 		Engine.RegisterScene("PlayScene", BuildPlayScene);
+		Engine.RegisterScene("BonusPlayScene", BuildBonusPlayScene);
 		foreach (Flower.ColorType color in Enum.GetValues(typeof(Flower.ColorType)))
 		{
 			foreach (Flower.FlowerKind kind in Enum.GetValues(typeof(Flower.FlowerKind)))
@@ -104,19 +105,37 @@ public static partial class Scenes
 		return go;
 	}
 
+	/// <summary>The board, placed so that the game's own cell mapping lands on its cells, with its containers.</summary>
+	static GameBoardView Board(out GameObject markerContainer, out GameObject pathMarkerContainer)
+	{
+		GameObject board = Make("gameBoard", null, BoardLeft, BoardFoot);
+		GameBoardView view = board.AddComponent<GameBoardView>();
+		view.panelSprite = board.AddComponent<SpriteRenderer>();
+		view.flowerContainer = Make("flowers", board, 0, 0);
+		view.obstacleContainer = Make("obstacles", board, 0, 0);
+		markerContainer = Make("unreachableMarkers", board, 0, 0);
+		pathMarkerContainer = Make("pathMarkers", board, 0, 0);
+		return view;
+	}
+
+	static PauseDialogScript PauseDialog(GameObject parent)
+	{
+		GameObject go = Dialog("pauseDialog", parent);
+		PauseDialogScript pause = go.AddComponent<PauseDialogScript>();
+		pause.musicMuteButton = Toggle("musicMuteButton", go, pause, "OnMuteCheck");
+		pause.soundMuteButton = Toggle("soundMuteButton", go, pause, "OnMuteSound");
+		NguiButton("resumeButton", go, pause, "ResumeButton_Clicked");
+		NguiButton("exitButton", go, pause, "ExitGame_Clicked");
+		return pause;
+	}
+
 	static void BuildPlayScene()
 	{
 		MakeCamera();
 		GameObject hud = sceneCamera.gameObject;
 		GamePlayManager manager = Make("GamePlayManager", null, 0, 0).AddComponent<GamePlayManager>();
 
-		GameObject board = Make("gameBoard", null, BoardLeft, BoardFoot);
-		GameBoardView view = manager.gameBoardView = board.AddComponent<GameBoardView>();
-		view.panelSprite = board.AddComponent<SpriteRenderer>();
-		view.flowerContainer = Make("flowers", board, 0, 0);
-		view.obstacleContainer = Make("obstacles", board, 0, 0);
-		manager.markerContainer = Make("unreachableMarkers", board, 0, 0);
-		manager.pathMarkerContainer = Make("pathMarkers", board, 0, 0);
+		manager.gameBoardView = Board(out manager.markerContainer, out manager.pathMarkerContainer);
 
 		manager.gamePauseButton = Button("pauseButton", hud, 2.8f, 4.5f);
 		manager.currentLevel = Text("level", hud, -2.8f, 4.5f);
@@ -210,12 +229,7 @@ public static partial class Scenes
 		NguiButton("replayButton", overGo, over, "OnReplayDialog");
 		NguiButton("exitButton", overGo, over, "OnExitDialog");
 
-		GameObject pauseGo = Dialog("pauseDialog", hud);
-		PauseDialogScript pause = manager.pauseDialog = pauseGo.AddComponent<PauseDialogScript>();
-		pause.musicMuteButton = Toggle("musicMuteButton", pauseGo, pause, "OnMuteCheck");
-		pause.soundMuteButton = Toggle("soundMuteButton", pauseGo, pause, "OnMuteSound");
-		NguiButton("resumeButton", pauseGo, pause, "ResumeButton_Clicked");
-		NguiButton("exitButton", pauseGo, pause, "ExitGame_Clicked");
+		manager.pauseDialog = PauseDialog(hud);
 
 		manager.purchaseCoinDialog = Shop("purchaseCoinDialog", hud, ShopItem.ItemType.coin, Shop("purchaseDiamondDialog", hud, ShopItem.ItemType.diamond, null));
 	}

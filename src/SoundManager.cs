@@ -26,8 +26,9 @@ public static class SoundManager
 
 	public static void PlayMusic(int index, bool loop)
 	{
-		if (!playingMusic.Contains(index))
-			playingMusic.Add(index);
+		// Music already playing goes on; it is not started again.
+		if (playingMusic.Contains(index)) return;
+		playingMusic.Add(index);
 		if (!isMuteMusic)
 			Util.Log("[Music] " + (SoundIndex.MusicIdx)index + (loop ? " (loop)" : string.Empty));
 	}

@@ -42,11 +42,11 @@ public class LevelPlayer
 			host.Frame();
 	}
 
-	/// <summary>The middle of a cell in world coordinates.</summary>
+	/// <summary>The middle of a cell in world coordinates, on the play or the bonus scene's board.</summary>
 	public static Vector3 Cell(int col, int row)
 	{
 		Vector2 foot = FlowerObject.GetCellPosition(col, row);
-		return Play.gameBoardView.flowerContainer.transform.TransformPoint(new Vector3(foot.x, foot.y + 0.45f, 0));
+		return Object.FindObjectOfType<GameBoardView>().flowerContainer.transform.TransformPoint(new Vector3(foot.x, foot.y + 0.45f, 0));
 	}
 
 	public void Tap(int col, int row)

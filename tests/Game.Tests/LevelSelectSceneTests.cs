@@ -22,12 +22,6 @@ public class LevelSelectSceneTests : GameTest
 		host.Frame();
 	}
 
-	/// <summary>The play scenes are not built yet: an empty one stands for the scene asked for.</summary>
-	static void ExpectScene(string name)
-	{
-		Engine.RegisterScene(name, () => { });
-	}
-
 	/// <summary>Levels 1 to last are won with the given stars, and the next one is open.</summary>
 	static void Win(int last, int stars)
 	{
@@ -242,7 +236,6 @@ public class LevelSelectSceneTests : GameTest
 	[Fact]
 	public void AnOpenBonusLevelSpendsAHeartAndLoadsTheBonusScene()
 	{
-		ExpectScene("BonusPlayScene");
 		Win(20, 3);
 		Enter();
 		host.Click("LevelElem_Bonus");
@@ -321,7 +314,6 @@ public class LevelSelectSceneTests : GameTest
 	[Fact]
 	public void RetryingABonusPlaySpendsAHeartAndReplaysIt()
 	{
-		ExpectScene("BonusPlayScene");
 		Win(20, 1);
 		GameSetting.curBonusPack = 1;
 		Enter(GameManager.LevelSelectStatus.retry_bonus_play_status);
