@@ -39,7 +39,13 @@ public class BonusPlaySceneTests : GameTest
 		host.Frame();
 		host.Click("LevelElem_Bonus");
 		host.Frame();
-		if (untilPlay) host.Wait(3.5f);
+		if (untilPlay) Until(() => Bonus.state == BonusPlayManager.GAME_STATE.GS_PLAY);
+	}
+
+	/// <summary>Frames until it holds, at most 600 (40 seconds at the game's 15 frames a second).</summary>
+	void Until(System.Func<bool> done)
+	{
+		for (int i = 0; i < 600 && !done(); i++) host.Frame();
 	}
 
 	static void Clear()
@@ -70,20 +76,22 @@ public class BonusPlaySceneTests : GameTest
 	public void TheBonusLevelShowsItsTipThenPlaysOnTheBoardTheRulesFillWhileTheTimeRuns()
 	{
 		Start(false);
-		host.Wait(1);
+		Until(() => Shown("tipDialog"));
+		float shownAt = Time.time;
 		Assert.Equal("BonusPlayScene", Engine.SceneName);
 		Assert.True(Shown("tipDialog"));
 		Assert.Equal(BonusPlayManager.GAME_STATE.GS_APPEAR_FLOWER, Bonus.state);
-		Assert.Equal(5, GamePlaySetting.gameBoard.GetFlowerCount());
+		Assert.Equal(5, GamePlaySetting.gameBoard.GetAllFlowerObjects().Count);
 		Assert.Equal(5, Bonus.gameBoardView.flowerContainer.transform.childCount);
 		Thread.Sleep(50);
 		host.Frame();
 		Assert.Equal(GamePlaySetting.BONUS_PLAY_TIME, GamePlaySetting.play_time_remind);
 		Assert.Equal("01:00", Bonus.timeBarProgress.timeValue.text);
 
-		host.Wait(2.5f);
+		Until(() => Bonus.state == BonusPlayManager.GAME_STATE.GS_PLAY);
 		Assert.Equal(BonusPlayManager.GAME_STATE.GS_PLAY, Bonus.state);
 		Assert.False(Shown("tipDialog"));
+		Assert.InRange(Time.time - shownAt, 3f, 3.5f);
 		Thread.Sleep(1100);
 		host.Frame();
 		Assert.InRange(GamePlaySetting.play_time_remind, 1, 59000);
@@ -102,7 +110,7 @@ public class BonusPlaySceneTests : GameTest
 		player.Tap(6, 6);
 		player.Tap(3, 0);
 		host.Wait(2);
-		Assert.Equal(0, GamePlaySetting.gameBoard.GetFlowerCount());
+		Assert.Empty(GamePlaySetting.gameBoard.GetAllFlowerObjects());
 		Assert.Equal("300", Bonus.playGetCoin.text);
 		Assert.Equal("1", Bonus.playGetDiamond.text);
 		Assert.Equal(coins + 300, GameSetting.coin);
@@ -112,7 +120,7 @@ public class BonusPlaySceneTests : GameTest
 		player.Tap(0, 0);
 		player.Tap(6, 6);
 		host.Wait(2);
-		Assert.Equal(6, GamePlaySetting.gameBoard.GetFlowerCount());
+		Assert.Equal(6, GamePlaySetting.gameBoard.GetAllFlowerObjects().Count);
 		Assert.Equal(BonusPlayManager.GAME_STATE.GS_PLAY, Bonus.state);
 	}
 
@@ -158,7 +166,7 @@ public class BonusPlaySceneTests : GameTest
 		Assert.Equal(BonusPlayManager.GAME_STATE.GS_APPEAR_FLOWER, Bonus.state);
 		Assert.Equal(GamePlaySetting.BONUS_PLAY_TIME, GamePlaySetting.play_time_remind);
 
-		host.Wait(3.5f);
+		Until(() => Bonus.state == BonusPlayManager.GAME_STATE.GS_PLAY);
 		GameSetting.heart = 0;
 		EndByTime();
 		host.Click("replayButton");
