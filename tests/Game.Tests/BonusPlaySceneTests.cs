@@ -39,13 +39,7 @@ public class BonusPlaySceneTests : GameTest
 		host.Frame();
 		host.Click("LevelElem_Bonus");
 		host.Frame();
-		if (untilPlay) Until(() => Bonus.state == BonusPlayManager.GAME_STATE.GS_PLAY);
-	}
-
-	/// <summary>Frames until it holds, at most 600 (40 seconds at the game's 15 frames a second).</summary>
-	void Until(System.Func<bool> done)
-	{
-		for (int i = 0; i < 600 && !done(); i++) host.Frame();
+		if (untilPlay) player.Until(() => Bonus.state == BonusPlayManager.GAME_STATE.GS_PLAY);
 	}
 
 	static void Clear()
@@ -76,7 +70,7 @@ public class BonusPlaySceneTests : GameTest
 	public void TheBonusLevelShowsItsTipThenPlaysOnTheBoardTheRulesFillWhileTheTimeRuns()
 	{
 		Start(false);
-		Until(() => Shown("tipDialog"));
+		player.Until(() => Shown("tipDialog"));
 		float shownAt = Time.time;
 		Assert.Equal("BonusPlayScene", Engine.SceneName);
 		Assert.True(Shown("tipDialog"));
@@ -88,7 +82,7 @@ public class BonusPlaySceneTests : GameTest
 		Assert.Equal(GamePlaySetting.BONUS_PLAY_TIME, GamePlaySetting.play_time_remind);
 		Assert.Equal("01:00", Bonus.timeBarProgress.timeValue.text);
 
-		Until(() => Bonus.state == BonusPlayManager.GAME_STATE.GS_PLAY);
+		player.Until(() => Bonus.state == BonusPlayManager.GAME_STATE.GS_PLAY);
 		Assert.Equal(BonusPlayManager.GAME_STATE.GS_PLAY, Bonus.state);
 		Assert.False(Shown("tipDialog"));
 		Assert.InRange(Time.time - shownAt, 3f, 3.5f);
@@ -166,7 +160,7 @@ public class BonusPlaySceneTests : GameTest
 		Assert.Equal(BonusPlayManager.GAME_STATE.GS_APPEAR_FLOWER, Bonus.state);
 		Assert.Equal(GamePlaySetting.BONUS_PLAY_TIME, GamePlaySetting.play_time_remind);
 
-		Until(() => Bonus.state == BonusPlayManager.GAME_STATE.GS_PLAY);
+		player.Until(() => Bonus.state == BonusPlayManager.GAME_STATE.GS_PLAY);
 		GameSetting.heart = 0;
 		EndByTime();
 		host.Click("replayButton");

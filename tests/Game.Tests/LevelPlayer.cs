@@ -38,8 +38,13 @@ public class LevelPlayer
 	{
 		GamePlayManager.GAME_STATE[] busy = { GamePlayManager.GAME_STATE.GS_LOADLEVEL, GamePlayManager.GAME_STATE.GS_TUTORIAL,
 			GamePlayManager.GAME_STATE.GS_RULE_APPLY, GamePlayManager.GAME_STATE.GS_RULE_ITEM_APPLY };
-		for (int i = 0; i < 600 && (busy.Contains(Play.state) || GamePlaySetting.isItemApplying); i++)
-			host.Frame();
+		Until(() => !busy.Contains(Play.state) && !GamePlaySetting.isItemApplying);
+	}
+
+	/// <summary>Frames until it holds, at most 600 (40 seconds at the game's 15 frames a second).</summary>
+	public void Until(System.Func<bool> done)
+	{
+		for (int i = 0; i < 600 && !done(); i++) host.Frame();
 	}
 
 	/// <summary>The middle of a cell in world coordinates, on the play or the bonus scene's board.</summary>
