@@ -34,6 +34,8 @@ public static partial class Scenes
 			Engine.RegisterPrefab("Prefabs/ObstaclePrefab/" + type, () => Piece<ObstacleObject>(type.ToString()));
 		Engine.RegisterPrefab("Prefabs/GameEnv/Play/UnReachMarker", () => Piece<UnReachedMarker>("UnReachMarker"));
 		Engine.RegisterPrefab("Prefabs/Effect/ScoreEffectPanel", ScoreEffectPanel);
+		// Level 3's tutorial: a blank panel that stays until a tap.
+		Engine.RegisterPrefab("Tutorial/Tutorial3", () => Piece<Tutorial>("Tutorial3"));
 		foreach (GameItem.ItemType item in playItems)
 			Engine.RegisterPrefab("Prefabs/ItemPrefab/" + item + "_move", () => ItemMoving(item + "_move"));
 		foreach (LevelTargetElement.LevelTargetType type in Enum.GetValues(typeof(LevelTargetElement.LevelTargetType)))
@@ -136,6 +138,7 @@ public static partial class Scenes
 		GamePlayManager manager = Make("GamePlayManager", null, 0, 0).AddComponent<GamePlayManager>();
 
 		manager.gameBoardView = Board(out manager.markerContainer, out manager.pathMarkerContainer);
+		manager.tutorialSlot = Make("tutorialSlot", hud, 0, 0);
 
 		manager.gamePauseButton = Button("pauseButton", hud, 2.8f, 4.5f);
 		manager.currentLevel = Text("level", hud, -2.8f, 4.5f);

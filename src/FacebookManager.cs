@@ -724,11 +724,11 @@ public class FacebookManager : Singleton<FacebookManager>
 				
 				if(item["type"].ToString() == "heartsend")
 				{
-					PushHeartReceivedMail(from_id,count,text);
+					PushHeartReceivedMail(item["id"].ToString(),from_id,count,text);
 				}
 				else if(item["type"].ToString() == "heartrequest")
 				{
-					PushHeartConfirmMail(from_id,count,text);
+					PushHeartConfirmMail(item["id"].ToString(),from_id,count,text);
 				}
 			}
 		}
@@ -1283,9 +1283,10 @@ public class FacebookManager : Singleton<FacebookManager>
 	}
 	
 	
-	public void PushHeartConfirmMail(string from, int count, string text)
+	public void PushHeartConfirmMail(string id, string from, int count, string text)
 	{
 		GameMail request = new GameMail();
+		request.id = id;
 		request.type = GameMail.MailType.request_heart;
 		request.from = from;
 		request.to = GameSetting.user_id;
@@ -1297,9 +1298,10 @@ public class FacebookManager : Singleton<FacebookManager>
 		Singleton<GameManager>.Instance.SaveInBox();
 	}
 	
-	public void PushHeartReceivedMail(string from, int count, string text)
+	public void PushHeartReceivedMail(string id, string from, int count, string text)
 	{
 		GameMail send = new GameMail();
+		send.id = id;
 		send.type = GameMail.MailType.send_heart;
 		send.to = GameSetting.user_id;
 		send.from = from;

@@ -449,7 +449,7 @@ public class GamePlayManager : MonoBehaviour
         moreMoveDialog.ShowDialog(moreMoveType);
 
         // The coroutine polls every frame until the dialog reports a result. It assumes the dialog
-        // resets RESULT to None when shown.
+        // resets RESULT to Waiting when shown.
         while (moreMoveDialog.RESULT == MoreMoveDialog.DialogResult.Waiting)
         {
             yield return null;

@@ -373,7 +373,7 @@ public class RuleManager : Singleton<RuleManager>
 	/// <summary>
 	/// Counts the group's flowers for the color goals (a score flower counts its bonus too), and
 	/// scores 10 a flower (a score flower 2 to 4) times the lines picked together. Coins and
-	/// diamonds picked go to the wallet; a lucky flower gives one more move, or 3 s.
+	/// diamonds picked go to the wallet, which is saved; a lucky flower gives one more move, or 3 s.
 	/// </summary>
 	void Score(RemoveCellGroup group, int lines)
 	{
@@ -402,5 +402,7 @@ public class RuleManager : Singleton<RuleManager>
 		GamePlaySetting.play_diamond += GamePlaySetting.get_diamond;
 		GameSetting.coin += GamePlaySetting.get_coin;
 		GameSetting.diamond += GamePlaySetting.get_diamond;
+		if (GamePlaySetting.get_coin > 0 || GamePlaySetting.get_diamond > 0)
+			Singleton<GameManager>.Instance.UpdateProfileData();
 	}
 }

@@ -94,7 +94,7 @@ public class BonusPlaySceneTests : GameTest
 	}
 
 	[Fact]
-	public void AMoveThatMakesALinePicksItAndShowsTheCoinsAndDiamondsWonAndAMissPlantsFlowers()
+	public void AMoveThatMakesALinePicksItAndShowsAndSavesTheCoinsAndDiamondsWonAndAMissPlantsFlowers()
 	{
 		Start();
 		int coins = GameSetting.coin;
@@ -107,6 +107,8 @@ public class BonusPlaySceneTests : GameTest
 		Assert.Empty(GamePlaySetting.gameBoard.GetAllFlowerObjects());
 		Assert.Equal("300", Bonus.playGetCoin.text);
 		Assert.Equal("1", Bonus.playGetDiamond.text);
+		Assert.Equal(coins + 300, GameSetting.coin);
+		Game.LoadProfileDataFromLocal();
 		Assert.Equal(coins + 300, GameSetting.coin);
 
 		Clear();

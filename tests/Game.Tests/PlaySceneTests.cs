@@ -69,6 +69,20 @@ public class PlaySceneTests : GameTest
 	}
 
 	[Fact]
+	public void Level3ShowsItsTutorialUntilATapThenPlays()
+	{
+		player.Start(3, false);
+		player.Until(() => Shown("Tutorial3(Clone)"));
+		host.Wait(1);
+		Assert.True(Shown("Tutorial3(Clone)"));
+		Assert.Equal(GamePlayManager.GAME_STATE.GS_TUTORIAL, Play.state);
+
+		host.Tap(0, 4.5f);
+		Assert.False(Shown("Tutorial3(Clone)"));
+		Assert.Equal(GamePlayManager.GAME_STATE.GS_PLAY, Play.state);
+	}
+
+	[Fact]
 	public void AFlowerMovesToAReachableEmptyCellByTapOrDragAndAnUnreachableCellIsMarkedAndRefused()
 	{
 		player.Start(1);

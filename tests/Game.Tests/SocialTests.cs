@@ -222,7 +222,7 @@ public class SocialTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void MailsFromAnotherUserReachTheInboxWhereAcceptAllAddsAHeartAndAnswersTheRequest()
+	public void MailsFromAnotherUserReachTheInboxWhereAcceptAllAnswersTheRequestAndAddsAHeartUnlessHeartsAreFull()
 	{
 		LogIn(Ben);
 		FacebookManager facebook = Singleton<FacebookManager>.Instance;
@@ -234,19 +234,31 @@ public class SocialTests : GameTest, IDisposable
 
 		// The inbox is checked every 120 seconds.
 		LogIn(Ann);
-		GameSetting.heart = 3;
 		EnterMap();
 		host.Wait(120);
 		Until(() => Shown("inboxButton") && Mails(Ann).Count == 0);
 		Assert.Equal("2", Host.Find("inboxCount").GetComponent<UILabel>().text);
 
+		// Five hearts: the heart's mail stays, the answered request goes, and the box is saved so.
 		host.Click("inboxButton");
 		Assert.Equal(2, LevelSelectManager.Instance.inboxDialog.InboxGrid.transform.childCount);
 		host.Click("inboxCheckAll");
 		host.Click("acceptAllButton");
-		Assert.Equal(4, GameSetting.heart);
+		Assert.Equal(5, GameSetting.heart);
 		Until(() => Mails(Ben).Count == 1);
 		Assert.Equal("heartsend", Mails(Ben)[0]["type"].ToString());
+		Game.LoadInBox();
+		Assert.Equal(1, facebook.GetMailCount());
+		Assert.Equal(GameMail.MailType.send_heart, facebook.GetMail(0).type);
+
+		GameSetting.heart = 3;
+		Until(() => !Shown("inboxDialog"));
+		host.Click("inboxButton");
+		host.Frame();
+		host.Click("Toggle");
+		host.Click("acceptAllButton");
+		Assert.Equal(4, GameSetting.heart);
+		Assert.Equal(0, facebook.GetMailCount());
 	}
 
 	[Fact]
