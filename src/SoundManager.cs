@@ -13,11 +13,6 @@ public static class SoundManager
 
 	private static readonly List<int> playingMusic = new List<int>();
 
-	public static List<int> PlayingMusic
-	{
-		get { return playingMusic; }
-	}
-
 	public static void PlaySound(int index)
 	{
 		if (isMuteSound) return;

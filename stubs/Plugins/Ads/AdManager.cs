@@ -1,17 +1,13 @@
 // Stand-ins for the ad plug-ins (the game's AdManager over its ad networks, Admob and StartApp):
-// no ad is shown here; each keeps and logs what it was asked, and no video ad is ever available.
-using System.Collections.Generic;
+// no ad is shown here; each logs what it was asked, and no video ad is ever available.
 using UnityEngine;
 
 public class AdManager : Singleton<AdManager>
 {
 	public enum BannerPosition { TOP, BOTTOM }
 
-	public readonly List<string> requests = new List<string>();
-
 	private void Record(string request)
 	{
-		requests.Add(request);
 		Debug.Log("[Ads] " + request);
 	}
 
@@ -34,17 +30,13 @@ public class AdManager : Singleton<AdManager>
 
 public class AdmobManager : Singleton<AdmobManager>
 {
-	public readonly List<string> requests = new List<string>();
-
 	public void ShowAdmobBanner()
 	{
-		requests.Add("ShowAdmobBanner");
 		Debug.Log("[Admob] ShowAdmobBanner");
 	}
 
 	public void HideAdmobBanner()
 	{
-		requests.Add("HideAdmobBanner");
 		Debug.Log("[Admob] HideAdmobBanner");
 	}
 }
