@@ -41,10 +41,11 @@ public class LevelPlayer
 		Until(() => !busy.Contains(Play.state) && !GamePlaySetting.isItemApplying);
 	}
 
-	/// <summary>Frames until it holds, at most 600 (40 seconds at the game's 15 frames a second).</summary>
+	/// <summary>Frames until it holds; the test fails if it does not within 600 (40 seconds at the game's 15 frames a second).</summary>
 	public void Until(System.Func<bool> done)
 	{
 		for (int i = 0; i < 600 && !done(); i++) host.Frame();
+		Xunit.Assert.True(done(), "the game did not reach the awaited state within 600 frames");
 	}
 
 	/// <summary>The middle of a cell in world coordinates, on the play or the bonus scene's board.</summary>

@@ -137,9 +137,9 @@ public class PlaySceneTests : GameTest
 	public void AMoveWithoutALinePlantsNewFlowers()
 	{
 		player.Start(2);
-		int flowers = GamePlaySetting.gameBoard.GetFlowerCount();
+		int flowers = GamePlaySetting.gameBoard.GetAllFlowerObjects().Count;
 		player.Move(3, 0, 3, 1);
-		Assert.Equal(flowers + GamePlaySetting.appearCount, GamePlaySetting.gameBoard.GetFlowerCount());
+		Assert.Equal(flowers + GamePlaySetting.appearCount, GamePlaySetting.gameBoard.GetAllFlowerObjects().Count);
 		Assert.Equal(flowers + GamePlaySetting.appearCount, Play.gameBoardView.flowerContainer.transform.childCount);
 		Assert.Equal(0, GamePlaySetting.play_score);
 	}
@@ -231,14 +231,14 @@ public class PlaySceneTests : GameTest
 		while (GameSetting.GetItemCount(GameItem.ItemType.scissor_flower) > 0) GameSetting.UseItem(GameItem.ItemType.scissor_flower);
 		player.Start(2);
 		player.Move(3, 0, 3, 1);
-		int flowers = GamePlaySetting.gameBoard.GetFlowerCount();
+		int flowers = GamePlaySetting.gameBoard.GetAllFlowerObjects().Count;
 		Vector3 button = Host.Find("item1").transform.position, target = LevelPlayer.Cell(5, 0);
 		host.Touch(button.x, button.y, true);
 		host.Touch(target.x, target.y, null);
 		host.Touch(target.x, target.y, false);
 		player.Settle();
 		Assert.Null(LevelPlayer.Flower(5, 0));
-		Assert.Equal(flowers - 1, GamePlaySetting.gameBoard.GetFlowerCount());
+		Assert.Equal(flowers - 1, GamePlaySetting.gameBoard.GetAllFlowerObjects().Count);
 		Assert.Equal(4, GameSetting.GetItemCount(GameItem.ItemType.remove_one_flower));
 
 		host.Click("plusButton2");

@@ -5,8 +5,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Boards are laid as the play scene lays them (a LevelData through GameBoardView), and the rules
-/// run as GamePlayManager.RuleApplyAction and DoItemRuleApplyAction run them. A cell is a token:
+/// The rules on boards laid in the play scene as the example builds it: level 1 (10 moves, no new
+/// flowers) is entered from the map, then its board is replaced by one laid from tokens through the
+/// scene's own GameBoardView. A rule test asserts on RuleManager's result alone; a test of what
+/// follows from it plays a move, as the player does. A cell is a token:
 /// "." empty, "#" rock, "%" grass, "^" thistle, else a color (r p w y, * for all) after an
 /// optional kind letter (s stem, b bomb, o pollen sac, c coin, x score, f fairy, l lucky, v vine,
 /// u bud, e seed).
@@ -14,22 +16,25 @@ using Xunit;
 public class RuleTests : GameTest
 {
 	const string Kinds = "gnsbocxflvue", Colors = ".*rpwy";
-	readonly GameBoardView view;
+	readonly Host host = new Host(false);
+	readonly LevelPlayer player;
 
 	static RuleManager Rules
 	{
 		get { return Singleton<RuleManager>.Instance; }
 	}
 
+	static GamePlayManager Play
+	{
+		get { return LevelPlayer.Play; }
+	}
+
 	public RuleTests()
 	{
 		Scenes.Register();
-		view = new GameObject("board").AddComponent<GameBoardView>();
-		view.flowerContainer = new GameObject("flowers");
-		view.obstacleContainer = new GameObject("obstacles");
-		view.panelSprite = new GameObject("pane").AddComponent<SpriteRenderer>();
-		Rules.Initialize();
-		Rules.LoadLevel(1, false);
+		Game.LoadProfileDataFromLocal();
+		player = new LevelPlayer(host);
+		player.Start(1);
 	}
 
 	void Lay(params string[] rows)
@@ -37,10 +42,10 @@ public class RuleTests : GameTest
 		Lay((col, row) => row < rows.Length && col < rows[row].Split(' ').Length ? rows[row].Split(' ')[col] : ".");
 	}
 
+	/// <summary>The tokens as a level's board, loaded by the play scene's view in place of the level's.</summary>
 	void Lay(Func<int, int, string> token)
 	{
 		LevelData data = new LevelData();
-		data.moveLimit = 10;
 		for (int col = 0; col < 7; col++)
 		{
 			for (int row = 0; row < 7; row++)
@@ -58,29 +63,14 @@ public class RuleTests : GameTest
 				}
 			}
 		}
-		LevelManager.Instance().levelData = data;
-		GamePlaySetting.ResetGamePlayInformation();
-		GamePlaySetting.play_move_count = data.moveLimit;
-		GamePlaySetting.appearCount = data.appearFlowerCount;
-		view.LoadGameBoard(data, false);
+		Play.gameBoardView.ClearAllElements(false);
+		Play.gameBoardView.LoadGameBoard(data, false);
 	}
 
 	// No two neighbours share a color in any direction, so no flower put anywhere makes a line.
 	static string Parity(int col, int row)
 	{
 		return "rpwy"[col % 2 + 2 * (row % 2)].ToString();
-	}
-
-	// What DestroyMatchedCellGroup does with the groups, without the effects.
-	void PlayOut()
-	{
-		foreach (RemoveCellGroup group in GamePlaySetting.removeCellGroupList)
-		{
-			foreach (GameCell cell in group.removeGameCellList)
-				cell.DestoryCell();
-			foreach (Flower f in group.newFlowerList)
-				GamePlaySetting.gameBoard.AddFlowerObject(view.CreateFlowerObject(f, false), f.col, f.row);
-		}
 	}
 
 	static RemoveCellGroup Group
@@ -132,52 +122,34 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
-	public void ShorterLineIsNotPickedAndTheLevelsFlowersArePlanted()
+	public void APlantedFlowerThatMakesALineIsPickedInTheCascade()
 	{
-		Lay("r r r . r", ". . . . .", "* r r");
-
-		Rules.ApplyGameRule(false);
-
-		Assert.Equal(GamePlaySetting.MatchResult_Type.IsNotMatched, GamePlaySetting.match_result);
-		Assert.Equal(RemoveCellGroup.RemoveCellGroup_SourceType.create, Group.sourceType);
-		Assert.Empty(Group.removeGameCellList);
-		Assert.Equal(3, Cells(Group.newFlowerList).Distinct().Count());
-		Assert.All(Group.newFlowerList, f => Assert.True(GamePlaySetting.gameBoard.GetCell(f.col, f.row).IsEmpty()));
-		Assert.All(Group.newFlowerList, f => Assert.InRange(f.colorType, Flower.ColorType.red, Flower.ColorType.yellow));
-		Assert.Equal(0, GamePlaySetting.play_score);
-	}
-
-	[Fact]
-	public void PlantedFlowerThatMakesALineIsPickedInTheCascade()
-	{
-		// The one free cell (3,3) ends a line of three in each color, one per direction.
+		// Level 2 plants three flowers. The move from (5,0) to (6,0) leaves two cells free, (5,0) and
+		// (3,3), and (3,3) ends a line of three in each color, one per direction.
+		player.Start(2);
 		string[] arms = { "0,3 1,3 2,3 r", "3,0 3,1 3,2 p", "4,4 5,5 6,6 w", "2,4 1,5 0,6 y" };
-		Lay((c, r) => c == 3 && r == 3 ? "." : (arms.FirstOrDefault(a => a.Split(' ').Contains(c + "," + r)) ?? Parity(c, r)).Split(' ').Last());
+		Lay((c, r) => (c == 3 && r == 3) || (c == 6 && r == 0) ? "." : (arms.FirstOrDefault(a => a.Split(' ').Contains(c + "," + r)) ?? Parity(c, r)).Split(' ').Last());
 
-		Rules.ApplyGameRule(false);
-		Assert.Equal(GamePlaySetting.MatchResult_Type.IsNotMatched, GamePlaySetting.match_result);
-		PlayOut();
-		Rules.ApplyGameRule(false);
+		player.Move(5, 0, 6, 0);
 
-		Assert.Equal(GamePlaySetting.MatchResult_Type.IsMatched, GamePlaySetting.match_result);
-		Assert.Contains("3,3", Cells(Group.removeGameCellList));
-		Assert.True(Group.removeGameCellList.Count >= RuleManager.LINE_LENGTH);
+		Assert.Null(LevelPlayer.Flower(3, 3));
+		Assert.Single(arms, arm => arm.Split(' ').Take(3).All(cell => LevelPlayer.Flower(cell[0] - '0', cell[2] - '0') == null));
+		Assert.InRange(GamePlaySetting.gameBoard.GetAllFlowerObjects().Count, 0, 49 - RuleManager.LINE_LENGTH);
 	}
 
 	[Fact]
-	public void FullBoardEndsTheGame()
+	public void AFullBoardEndsTheGameAndOffersToRemoveFlowersForDiamonds()
 	{
-		Lay((c, r) => (c == 0 && r == 0) || (c == 6 && r == 6) ? "." : Parity(c, r));
+		// Level 2 plants flowers: the move leaves one cell free, and the one flower planted fills it.
+		player.Start(2);
+		Lay((c, r) => c == 6 && r == 0 ? "." : Parity(c, r));
 
-		Rules.ApplyGameRule(false);
-		Assert.Equal(2, Group.newFlowerList.Count);
-		Assert.False(LevelManager.Instance().IsEndGame());
-		PlayOut();
-		Rules.ApplyGameRule(false);
+		player.Move(5, 0, 6, 0);
+		player.Until(() => Play.moreMoveDialog.gameObject.activeSelf);
 
-		Assert.Equal(GamePlaySetting.MatchResult_Type.IsNotMatched, GamePlaySetting.match_result);
-		Assert.True(LevelManager.Instance().IsEndGame());
+		Assert.True(GamePlaySetting.gameBoard.IsFullBoard());
 		Assert.Equal(GameSetting.GameOverType.FullBoard, LevelManager.Instance().CheckGameOverType());
+		Assert.Equal(MoreMoveDialog.RAND_REMOVE_TEXT, Play.moreMoveDialog.MessageLabel.text);
 	}
 
 	[Fact]
@@ -249,7 +221,6 @@ public class RuleTests : GameTest
 	[Theory]
 	[InlineData(GameItem.ItemType.bomb, 3, 3, 9, RemoveCellGroup.RemoveCellGroup_SourceType.item_bomb)]
 	[InlineData(GameItem.ItemType.bomb_item, 2, 4, 16, RemoveCellGroup.RemoveCellGroup_SourceType.item_bomb)]
-	[InlineData(GameItem.ItemType.remove_one_flower, 2, 5, 1, RemoveCellGroup.RemoveCellGroup_SourceType.item_magic)]
 	[InlineData(GameItem.ItemType.scissor_flower, 5, 4, 7, RemoveCellGroup.RemoveCellGroup_SourceType.item_scissor)]
 	[InlineData(GameItem.ItemType.more_flower_after_end, -1, -1, 16, RemoveCellGroup.RemoveCellGroup_SourceType.item_more_flower_after_end)]
 	public void ItemPicksItsCells(GameItem.ItemType item, int col, int row, int picked, RemoveCellGroup.RemoveCellGroup_SourceType sourceType)

@@ -57,7 +57,7 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
-	public void ACoinPackIsPaidInDiamondsAndItsCoinsAreSavedInTheProfile()
+	public void ACoinPackIsPaidInDiamondsItsCoinsAreSavedInTheProfileAndCloseShowsTheNewWallet()
 	{
 		host.Click("coinPlusButton");
 		host.Click("buyItemButton");
@@ -66,6 +66,12 @@ public class ShopTests : GameTest
 		Assert.Equal(500, Saved(GameManager.COIN_DATA));
 		Assert.Equal(9, Saved(GameManager.DIAMOND_DATA));
 		Assert.Equal("300", Label("coinValue"));
+
+		host.Click("closeShopButton");
+		Assert.False(Shown("purchaseCoinDialog"));
+		Assert.False(Game.isDisableLevelSelect);
+		Assert.Equal("500", Label("coins"));
+		Assert.Equal("9", Label("diamonds"));
 	}
 
 	[Fact]
@@ -100,18 +106,6 @@ public class ShopTests : GameTest
 		Assert.Equal(60, Saved(GameManager.DIAMOND_DATA));
 		Assert.Equal(1, Saved(GameManager.REMOVED_ADS));
 		Assert.False(Singleton<ShopItemManager>.Instance.IsStartPurchase());
-	}
-
-	[Fact]
-	public void CloseHidesTheShopAndTheBarsShowTheNewWallet()
-	{
-		host.Click("coinPlusButton");
-		host.Click("buyItemButton");
-		host.Click("closeShopButton");
-		Assert.False(Shown("purchaseCoinDialog"));
-		Assert.False(Game.isDisableLevelSelect);
-		Assert.Equal("500", Label("coins"));
-		Assert.Equal("9", Label("diamonds"));
 	}
 
 	[Fact]

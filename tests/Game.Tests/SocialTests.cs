@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +14,8 @@ public class SocialTests : GameTest, IDisposable
 {
 	const string Ann = "1001", Ben = "1002", Cleo = "1003", Dan = "1004";
 	readonly Host host = new Host(false);
+	// Frames that take their real time, so the game's own timers run as fast as the server answers.
+	readonly Host paced = new Host(true);
 	readonly GameServer server = new GameServer(FreePort());
 
 	public SocialTests()
@@ -41,14 +42,13 @@ public class SocialTests : GameTest, IDisposable
 		return port;
 	}
 
-	/// <summary>Runs frames, giving the server time to answer, until done.</summary>
+	/// <summary>
+	/// Runs frames in real time, as on a device, until done: a dialog that hides in 0.7 s ends the
+	/// coroutines it started, so the server's answer must come within the game's own time.
+	/// </summary>
 	void Until(Func<bool> done)
 	{
-		for (int i = 0; i < 500 && !done(); i++)
-		{
-			host.Frame();
-			Thread.Sleep(10);
-		}
+		for (int i = 0; i < 500 && !done(); i++) paced.Frame();
 		Assert.True(done());
 	}
 

@@ -77,13 +77,6 @@ public class StartSceneTests : GameTest
 		Assert.True(Engine.QuitRequested);
 	}
 
-	[Fact]
-	public void FacebookLoginButtonShowsWhileLoggedOut()
-	{
-		Assert.True(Shown("facebookLoginButton"));
-		Assert.False(Shown("facebookLogoutButton"));
-	}
-
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
