@@ -59,6 +59,8 @@ public static partial class Scenes
 		go.tag = "FlowerObject";
 		FlowerObject flower = go.AddComponent<FlowerObject>();
 		flower.anim = go.AddComponent<Animator>();
+		// The death animation: once dead, the flower reaches its end state after 0.3 s.
+		flower.anim.SetTransition(FlowerObject.isDead, FlowerObject.end_status_name, 0.3f);
 		flower.selectedObject = Make("selected", go, 0, 0);
 		flower.selectedByItem = Make("selectedByItem", go, 0, 0);
 		flower.coinParent = Make("coin", go, 0, 0.4f);

@@ -949,7 +949,8 @@ public class BonusPlayManager : MonoBehaviour
             else if(cell.flowerObject == null && GamePlaySetting.gameBoard.IsCanGo(cell.col, cell.row))
             {
                 Util.Log("move from " + selectedFlower.flower.col + ", " + selectedFlower.flower.row + "  to " + cell.col + ", " + cell.row);
-                GamePlaySetting.gameBoard.MoveFlowerObject(selectedFlower.flower.col, selectedFlower.flower.row, cell.col, cell.row);
+                if (!GamePlaySetting.gameBoard.MoveFlowerObject(selectedFlower.flower.col, selectedFlower.flower.row, cell.col, cell.row))
+                    return false;
                 SoundManager.PlaySound(1);
                 lastMovingCell = cell;
                 lastMovingFlower = selectedFlower.flower;
@@ -1174,7 +1175,7 @@ public class BonusPlayManager : MonoBehaviour
         if (state != GAME_STATE.GS_None && state != GAME_STATE.GS_GAMEOVER)
         {
             // An interval of 0 means a new one is needed: a random swing fires now and the next
-            // fires after 5000 to 7999 ms.
+            // fires after 5000 to 7999 ms; each swing after that picks the next interval.
             if (updateMilisecond == 0)
             {
                 updateMilisecond = UnityEngine.Random.Range(5000, 8000);
@@ -1187,7 +1188,7 @@ public class BonusPlayManager : MonoBehaviour
                 if (t.TotalMilliseconds >= updateMilisecond)
                 {
                     GamePlaySetting.gameBoard.RandomSwing();
-                    updateMilisecond = 0;
+                    updateMilisecond = UnityEngine.Random.Range(5000, 8000);
                     beforeTime = DateTime.Now;
                 }
             }

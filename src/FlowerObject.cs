@@ -376,15 +376,15 @@ public class FlowerObject : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Sets the dead flag, waits while the animator's current state on layer 0 is the end state,
-	/// then destroys the object.
+	/// Sets the dead flag, waits until the animator's current state on layer 0 is the end state,
+	/// so that the death animation plays, then destroys the object.
 	/// </summary>
 	public IEnumerator DestroyFlowerRoutine()
 	{
 		if( anim != null )
 		{
 			anim.SetBool(isDead, true);
-			while( anim.GetCurrentAnimatorStateInfo(0).nameHash == Animator.StringToHash(end_status_name) )
+			while( anim.GetCurrentAnimatorStateInfo(0).nameHash != Animator.StringToHash(end_status_name) )
 			{
 				yield return null;
 			}

@@ -517,9 +517,8 @@ public class GameBoard
 		}
 		for (int i = 0; i < num; i++)
 		{
-			// The upper bound is Count - 1. If Range excludes its maximum, the last flower in the
-			// list can never be picked.
-			int num2 = (int)this.unityRand.Range(0, allFlowerObjects.Count - 1);
+			// Range excludes its maximum, so every flower left in the list may be picked.
+			int num2 = (int)this.unityRand.Range(0, allFlowerObjects.Count);
 			allFlowerObjects[num2].FireSwing();
 			allFlowerObjects.RemoveAt(num2);
 		}

@@ -116,12 +116,12 @@ public class GamePlayManager : MonoBehaviour
             return;
         }
         TimeSpan ts = DateTime.Now.Subtract(beforeTime);
-        // When the interval has passed, the board swings again and the timer is disarmed, so the
-        // next frame re-arms it with a new random interval.
+        // When the interval has passed, the board swings again and the timer takes a new random
+        // interval.
         if (ts.TotalMilliseconds >= updateMilisecond)
         {
             GamePlaySetting.gameBoard.RandomSwing();
-            updateMilisecond = 0f;
+            updateMilisecond = UnityEngine.Random.Range(5000, 8000);
             beforeTime = DateTime.Now;
         }
      }
@@ -732,9 +732,9 @@ public class GamePlayManager : MonoBehaviour
                 {
 
                     Util.Log("move from " + this.selectedFlower.flower.col + ", " + this.selectedFlower.flower.row + "  to " + cell.col + ", " + cell.row);
-                    // Unlike the tap path, the result of this move is not checked before the turn
-                    // is treated as taken.
-                    GamePlaySetting.gameBoard.MoveFlowerObject(this.selectedFlower.flower.col, this.selectedFlower.flower.row, cell.col, cell.row);
+                    // As on the tap path, a move the board refuses keeps the selection and spends no turn.
+                    if (!GamePlaySetting.gameBoard.MoveFlowerObject(this.selectedFlower.flower.col, this.selectedFlower.flower.row, cell.col, cell.row))
+                        return false;
 
                     SoundManager.PlaySound(1);
 
@@ -1249,8 +1249,8 @@ public class GamePlayManager : MonoBehaviour
         Vector3 curPos = Vector3.zero;
         int step_score = 0;
         int step_value = 0;
-        // The remaining total starts at the points this match step reported; it is only spent down
-        // when more than one flower shares it.
+        // The remaining total starts at the points this match step reported; each share is spent
+        // from it, and the last flower shows what is left.
         int total_scores = GamePlaySetting.get_scores;
         int cell_counts = deletedFlowerObjects.Count;
 
@@ -1269,8 +1269,8 @@ public class GamePlayManager : MonoBehaviour
             curPos.y = gameBoardView.flowerContainer.transform.position.y + FlowerObject.GetCellPosition(temp.col, temp.row).y;
 
 
-            // A lone flower shows the whole total in one popup instead of a per-flower share.
-            if(cell_counts == 1)
+            // The last flower (a lone one too) shows the rest of the total, so the popups add up to it.
+            if(i == cell_counts - 1)
             {
                 step_value = total_scores;
             }

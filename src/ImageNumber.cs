@@ -32,8 +32,12 @@ public class ImageNumber : MonoBehaviour {
 
 	public void UpdateNumber ()
 	{
+		// Outside play mode Destroy is not allowed, so the old digits go at once.
 		for(int i = transform.childCount - 1; i >= 0 ; --i){
-			Destroy(transform.GetChild(i).gameObject);
+			if(Application.isPlaying)
+				Destroy(transform.GetChild(i).gameObject);
+			else
+				DestroyImmediate(transform.GetChild(i).gameObject);
 		}
 
 		int[] digits = GetDigitArray(number);

@@ -47,7 +47,7 @@ public class PathManager
         Util.Log(startcol + "," + startrow + "," + endcol + "," + endrow);
         // The same start and end cell returns null, just as an unreachable end does, so callers
         // cannot tell the two cases apart.
-        if (GetIndex(startcol, startrow) == GetIndex(endcol, endrow))
+        if (startcol == endcol && startrow == endrow)
         {
             return null;
         }

@@ -47,6 +47,7 @@ public class ScoreProgressBar1 : MonoBehaviour {
 		{
             if (curScoreValue <= curScore)
             {
+                curScoreValue = curScore;
                 StartCoroutine(UpdateProgressBarRoutine(levelData, curScore));
             }
 		}

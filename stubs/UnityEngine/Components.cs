@@ -1,6 +1,7 @@
 // Stand-in for the engine's built-in components and assets: renderers and sprites (no drawing:
 // art is a blank placeholder), the orthographic Camera, Animator (parameters and the current
-// state, no clips), AudioSource (no sound), colliders and Physics2D's point test.
+// state, no clips; the host may give it a timed transition), AudioSource (no sound), colliders
+// and Physics2D's point test.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -173,6 +174,10 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		string state = string.Empty;
+		// The host's stand-in for a controller's transition: a bool parameter set true leads to a
+		// state once its clip's seconds have passed.
+		string transitionParameter, transitionState;
+		float transitionSeconds, transitionAt = -1;
 
 		public static int StringToHash(string name)
 		{
@@ -184,7 +189,11 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public void SetBool(string name, bool value)
+		{
+			parameters[name] = value;
+			if (value && name == transitionParameter) transitionAt = Time.time + transitionSeconds;
+		}
 
 		public bool GetBool(string name)
 		{
@@ -204,12 +213,30 @@ namespace UnityEngine
 		{
 			parameters.Clear();
 			state = string.Empty;
+			transitionAt = -1;
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
+			if (transitionAt >= 0 && Time.time >= transitionAt)
+			{
+				state = transitionState;
+				transitionAt = -1;
+			}
 			return new AnimatorStateInfo { hash = StringToHash(state) };
 		}
+
+		#region Host hooks
+
+		/// <summary>Once the bool parameter is set true, the current state becomes toState after the seconds.</summary>
+		public void SetTransition(string parameter, string toState, float seconds)
+		{
+			transitionParameter = parameter;
+			transitionState = toState;
+			transitionSeconds = seconds;
+		}
+
+		#endregion
 	}
 
 	public class AudioSource : Behaviour

@@ -117,8 +117,14 @@ public class PlaySceneTests : GameTest
 	public void ALineOfOneColourIsPickedScoredAndCountedTowardsItsGoalAndLinesInARowMakeACombo()
 	{
 		player.Start(1);
-		player.Move(6, 0, 3, 0);
-		Assert.Null(LevelPlayer.Flower(0, 0));
+		FlowerObject picked = LevelPlayer.Flower(0, 0);
+		player.Tap(6, 0);
+		player.Tap(3, 0);
+		player.Until(() => LevelPlayer.Flower(0, 0) == null);
+		host.Frame();
+		Assert.False(picked == null, "a picked flower plays its death animation before it goes");
+		player.Until(() => picked == null);
+		player.Settle();
 		Assert.Null(LevelPlayer.Flower(3, 0));
 		Assert.Equal(40, GamePlaySetting.play_score);
 		Assert.Equal("40/105", Play.scoreProgressBar.scoreValue.text);
