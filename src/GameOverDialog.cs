@@ -89,7 +89,12 @@ public class GameOverDialog : MonoBehaviour {
         InitRemoveVine();
         InitRemovethistle();
         
-        // Five or more entries use narrower cells, 80 instead of 100, so the row fits.
+		// Waits one frame so the destroyed entries are gone and the new ones are set up before the
+		// final layout.
+		yield return null;
+		
+        // Five or more entries use narrower cells, 80 instead of 100, so the row fits. They are
+        // counted once the old entries are gone.
         if( targetGrid.GetChildList().Count >= 5 )
         {
             targetGrid.cellWidth = 80;
@@ -99,10 +104,6 @@ public class GameOverDialog : MonoBehaviour {
             targetGrid.cellWidth = 100;
         }
 
-		// Waits one frame so the destroyed entries are gone and the new ones are set up before the
-		// final layout.
-		yield return null;
-		
 		targetGrid.Reposition();
 		
 		yield return null;		

@@ -110,6 +110,8 @@ public class GameWinDialog : MonoBehaviour {
 	/// </summary>
 	public void SetFriendInfo( FriendInfo friendInfo )
 	{
+		if( bestFriend != null )
+			bestFriend.PhotTextureUpdated -= UserPhotoUpdated;
 		bestFriend = friendInfo;
 		
 		if( Singleton<FacebookManager>.Instance.IsLoggedIn() == false )
@@ -138,7 +140,7 @@ public class GameWinDialog : MonoBehaviour {
 	
 	/// <summary>
 	/// Stars light up in order, half a second apart, and each one's particle effect follows it.
-	/// isLoading is cleared only at the end, which lets ShowDialog run again.
+	/// isLoading is cleared at the end, or by HideDialog, which lets ShowDialog run again.
 	/// </summary>
 	private IEnumerator ShowDialogCoroutine( int level, int score, int best_score, int best_combo, int earned_coin, int stars)
 	{
@@ -194,6 +196,8 @@ public class GameWinDialog : MonoBehaviour {
 	/// </summary>
 	public void HideDialog()
 	{
+		// Hiding stops the star animation, so it cannot clear isLoading itself.
+		isLoading = false;
 		this.gameObject.SetActive( false );
 		for(int i=0;i<3;i++)
 		{

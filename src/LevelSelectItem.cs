@@ -57,8 +57,8 @@ public class LevelSelectItem : MonoBehaviour {
 	public void UpdateItem()
 	{
 		UpdateLevelObject( level );
-		UpdateLockStatus( isLocked );
 		UpdateStarObject( starCount );		
+		UpdateLockStatus( isLocked );
 	}
 	
 	public void UpdateLevel( LevelType levelType, int level, bool isLocked, int star )

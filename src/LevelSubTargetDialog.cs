@@ -33,6 +33,8 @@ public class LevelSubTargetDialog : MonoBehaviour {
 
 	public void ShowDialog()
 	{
+		// A coroutine starts only on an active object, and the dialog hides itself after each show.
+		this.gameObject.SetActive( true );
 		StartCoroutine( ShowDialogCoroutine() );
 	}
 	

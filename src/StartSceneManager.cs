@@ -164,9 +164,9 @@ public class StartSceneManager : MonoBehaviour
 
 	public void CheckPressExitGameButton( )
 	{
-		// GetKey is true on every frame the key is held, so the quit dialog is reopened each of
-		// those frames.
-		if( Input.GetKey("escape") )
+		// GetKeyDown is true only on the frame the key goes down, so a held key opens the quit
+		// dialog once.
+		if( Input.GetKeyDown("escape") )
 		{
 			OnExitGame ();
 		}
@@ -247,6 +247,10 @@ public class StartSceneManager : MonoBehaviour
 			Singleton<GameManager>.Instance.isDisableLevelSelect	=	false;
 
 			Singleton<GameManager>.Instance.OnPlayGame();
+		}
+		else
+		{
+			Singleton<GameManager>.Instance.isDisableLevelSelect	=	false;
 		}
 	}
 	/// <summary>

@@ -30,6 +30,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly HashSet<string> keys = new HashSet<string>();
+		static readonly HashSet<string> keysDown = new HashSet<string>();
 		static readonly bool[] down = new bool[3];
 		static readonly bool[] up = new bool[3];
 
@@ -42,6 +43,8 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return GetKey(key.ToString()); }
 
 		public static bool GetKey(string name) { return keys.Contains(name.ToLowerInvariant()); }
+
+		public static bool GetKeyDown(string name) { return keysDown.Contains(name.ToLowerInvariant()); }
 
 		#region Host hooks
 
@@ -58,8 +61,8 @@ namespace UnityEngine
 		/// <summary>Holds a key (such as "escape") down, or lets it go.</summary>
 		public static void SetKey(string name, bool held)
 		{
-			if (held) keys.Add(name.ToLowerInvariant());
-			else keys.Remove(name.ToLowerInvariant());
+			if (!held) keys.Remove(name.ToLowerInvariant());
+			else if (keys.Add(name.ToLowerInvariant())) keysDown.Add(name.ToLowerInvariant());
 		}
 
 		#endregion
@@ -68,6 +71,7 @@ namespace UnityEngine
 		{
 			Array.Clear(down, 0, down.Length);
 			Array.Clear(up, 0, up.Length);
+			keysDown.Clear();
 		}
 	}
 
