@@ -459,7 +459,8 @@ public class FacebookManager : Singleton<FacebookManager>
     {
 		Util.Log_FB ("Invite friend callback.");
 		if (result != null) {
-			var responseObject = Json.Deserialize(result.Text) as Dictionary<string, object>;
+			// An error answer may carry no JSON: it reads as an empty answer.
+			var responseObject = Json.Deserialize(result.Text) as Dictionary<string, object> ?? new Dictionary<string, object>();
 			object obj = 0;
 			if (responseObject.TryGetValue ("cancelled", out obj)) {
 				Util.Log_FB("Request cancelled");
@@ -557,8 +558,8 @@ public class FacebookManager : Singleton<FacebookManager>
 		if(friendIds.Length>0)
 		{
 			friend_list = friend_list.Substring(0,friend_list.Length-1);
-			DirectRequestTitle = "Please give me heart!";
-			DirectRequestMessage = "Now, I want you to give me heart.";
+			DirectRequestTitle = "I gave you a heart!";
+			DirectRequestMessage = "Here is a heart for you.";
 			DirectRequestTo = friend_list;
 			
 			CallAppRequestAsDirectRequest(SendHeartFBCallback);
@@ -635,10 +636,11 @@ public class FacebookManager : Singleton<FacebookManager>
 		tex.Apply();
 		
 		byte[] screenshot = tex.EncodeToPNG();
+		Destroy(tex);
 		
 		WWWForm wwwForm = new WWWForm();
 		wwwForm.AddBinaryData("image", screenshot, "screenshare.png");
-		wwwForm.AddField(title, message);
+		wwwForm.AddField("message", message);
 		
 		FB.API("me/photos", Facebook.HttpMethod.POST, TakeScreenshotCallback, wwwForm);
 	}
@@ -672,9 +674,11 @@ public class FacebookManager : Singleton<FacebookManager>
 					yield return null;
 				}
 				
+				// A server error skips this check's removals; the inbox is checked again at the next poll.
 				if(!string.IsNullOrEmpty(ServerManager.error))
 				{
-					yield break;
+					yield return new WaitForSeconds(120);
+					continue;
 				}
 				
 				// Remove all messages from server

@@ -266,9 +266,8 @@ public class GameManager : Singleton<GameManager> {
 
 		string key = prefix_string + "_" + friendId + "_" + HEART_REQUEST;
 
-		// A friend with no stored time defaults to now, giving a distance near zero, so this
-		// returns false.
-		string lastTime = PlayerPrefs.GetString(key, DateTime.Now.ToString());
+		// A friend never asked has no stored time: it reads as long ago, so this returns true.
+		string lastTime = PlayerPrefs.GetString(key, DateTime.MinValue.ToString());
 		try
 		{
 			DateTime lastDay = Convert.ToDateTime(lastTime);
@@ -301,8 +300,8 @@ public class GameManager : Singleton<GameManager> {
 
 		string key = prefix_string + "_" + friendId + "_" + HEART_SEND;
 
-		// Same rule as for requests: no stored time gives false, a bad one gives true.
-		string lastTime = PlayerPrefs.GetString(key, DateTime.Now.ToString());
+		// Same rule as for requests: no stored time or a bad one gives true.
+		string lastTime = PlayerPrefs.GetString(key, DateTime.MinValue.ToString());
 		try
 		{
 			DateTime lastDay = Convert.ToDateTime(lastTime);
@@ -557,7 +556,7 @@ public class GameManager : Singleton<GameManager> {
 		// A clock in the future counts as no time elapsed, showing a full 10:00.
 		if(distance.TotalMilliseconds >= 0)
 		{
-			remainTime = (int)distance.TotalMilliseconds % GameManager.HEART_UPDATETIME;
+			remainTime = (int)(distance.TotalMilliseconds % GameManager.HEART_UPDATETIME);
 		}
 		else
 			remainTime = 0;
@@ -581,19 +580,20 @@ public class GameManager : Singleton<GameManager> {
 		if(distance.TotalMilliseconds < 0) return;
 
 		// Example: 25 minutes since loseTime gives 2 hearts, capped at MAX_HEART_COUNT.
-		int increaseCount = (int)distance.TotalMilliseconds / GameManager.HEART_UPDATETIME;
+		// The division comes before the cast, as the milliseconds of 25 days or more overflow an int.
+		int increaseCount = (int)(distance.TotalMilliseconds / GameManager.HEART_UPDATETIME);
 		if(GameSetting.heart + increaseCount>= GameManager.MAX_HEART_COUNT && increaseCount > 0)
 		{
 			GameSetting.heart = GameManager.MAX_HEART_COUNT;
 			// The clock moves forward by whole refills only, so the leftover 5 minutes of 25 carry
 			// toward the next heart.
-			GameSetting.loseTime = GameSetting.loseTime.AddMilliseconds(GameManager.HEART_UPDATETIME * increaseCount);
+			GameSetting.loseTime = GameSetting.loseTime.AddMilliseconds((double)GameManager.HEART_UPDATETIME * increaseCount);
 			UpdateProfileData();
 		}
 		else if(increaseCount > 0)
 		{
 			GameSetting.heart += increaseCount;
-			GameSetting.loseTime = GameSetting.loseTime.AddMilliseconds(GameManager.HEART_UPDATETIME * increaseCount);
+			GameSetting.loseTime = GameSetting.loseTime.AddMilliseconds((double)GameManager.HEART_UPDATETIME * increaseCount);
 			UpdateProfileData();
 		}
 	}

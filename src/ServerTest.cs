@@ -202,9 +202,9 @@ public class ServerTest : MonoBehaviour
 	// login result from jsonData
 	void Login_Register_Test_CallBack(string result)
 	{
-		// The server signals failure with the literal text "failed" instead of JSON, so this check
-		// must come before parsing.
-		if (result == "failed")
+		// The server signals failure with the literal text "failed" instead of JSON, and a network
+		// error with ServerManager.error and an empty result, so this check must come before parsing.
+		if (result == "failed" || !string.IsNullOrEmpty(ServerManager.error))
 		{
 			Debug.Log("Failed");
 			return;

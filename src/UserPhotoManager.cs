@@ -105,7 +105,8 @@ public class UserPhotoManager : MonoBehaviour {
 		// s gives 2 units/s.
 		speed = length / time;
 		
-		while ((Time.time - startTime) <= time) {
+		// A move of no length or no time goes straight to toPos, as its speed would be undefined.
+		while (length > 0 && (Time.time - startTime) < time) {
 			float distCovered = (Time.time - startTime) * speed ;
 			float fracJourney = distCovered / length;
 			transform.position = Vector3.Lerp (fromPos, toPos, fracJourney);
