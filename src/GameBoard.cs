@@ -43,8 +43,7 @@ public class GameBoard
 	
 	public static GameBoard CreateGameBoard(int cols, int rows)
 	{
-		GameBoard gameBoard = new GameBoard(cols, rows);
-		return gameBoard;
+		return new GameBoard(cols, rows);
 	}
 	
 	private void InitializeBoard()
@@ -90,18 +89,17 @@ public class GameBoard
 	{
 		// Clears any earlier search so old marks cannot leak into this one.
 		this.ResetCheckNear();
-		List<int> list = new List<int>();
-		list.Clear();
+		List<int> queue = new List<int>();
 		this.checkNear[col, row] = GameBoard.ReachableType.reachable;
-		this.ExtendPoint(list, col, row);
-		while (list.Count > 0)
+		this.ExtendPoint(queue, col, row);
+		while (queue.Count > 0)
 		{
-			int index = list[0];
-			list.RemoveAt(0);
-			int col2;
-			int row2;
-			this.IndexToCellPos(index, out col2, out row2);
-			this.ExtendPoint(list, col2, row2);
+			int index = queue[0];
+			queue.RemoveAt(0);
+			int nextCol;
+			int nextRow;
+			this.IndexToCellPos(index, out nextCol, out nextRow);
+			this.ExtendPoint(queue, nextCol, nextRow);
 		}
 		for (int i = 0; i < this.cols; i++)
 		{
@@ -338,15 +336,15 @@ public class GameBoard
 	
 	public bool IsSameFlowerColor(int startcol, int startrow, int endcol, int endrow)
 	{
-		GameCell cell = this.GetCell(startcol, startrow);
-		GameCell cell2 = this.GetCell(endcol, endrow);
-		if (cell != null && cell2 != null && cell.flowerObject != null && cell2.flowerObject != null)
+		GameCell startCell = this.GetCell(startcol, startrow);
+		GameCell endCell = this.GetCell(endcol, endrow);
+		if (startCell != null && endCell != null && startCell.flowerObject != null && endCell.flowerObject != null)
 		{
-			if (cell.flowerObject.flower.colorType == Flower.ColorType.all || cell2.flowerObject.flower.colorType == Flower.ColorType.all)
+			if (startCell.flowerObject.flower.colorType == Flower.ColorType.all || endCell.flowerObject.flower.colorType == Flower.ColorType.all)
 			{
 				return true;
 			}
-			if (cell.flowerObject.flower.colorType == cell2.flowerObject.flower.colorType)
+			if (startCell.flowerObject.flower.colorType == endCell.flowerObject.flower.colorType)
 			{
 				return true;
 			}
@@ -364,8 +362,7 @@ public class GameBoard
 		{
 			return null;
 		}
-		GameCell result = this.gamecells[col, row];
-		return result;
+		return this.gamecells[col, row];
 	}
 	
 	/// <summary>
@@ -401,7 +398,7 @@ public class GameBoard
 	/// </summary>
 	public int GetFlowerCount()
 	{
-		int num = 0;
+		int flowerCount = 0;
 		GameCell gameCell = null;
 		for (int i = 0; i < this.cols; i++)
 		{
@@ -410,11 +407,11 @@ public class GameBoard
 				gameCell = this.gamecells[i, j];
 				if (gameCell != null)
 				{
-					num += gameCell.GetFlowers();
+					flowerCount += gameCell.GetFlowers();
 				}
 			}
 		}
-		return num;
+		return flowerCount;
 	}
 	
 	public List<FlowerObject> GetAllFlowerObjects()
@@ -510,17 +507,17 @@ public class GameBoard
 	public void RandomSwing()
 	{
 		List<FlowerObject> allFlowerObjects = this.GetAllFlowerObjects();
-		int num = (allFlowerObjects.Count >= 4) ? ((int)this.unityRand.Range(2, 4)) : allFlowerObjects.Count;
+		int swingCount = (allFlowerObjects.Count >= 4) ? ((int)this.unityRand.Range(2, 4)) : allFlowerObjects.Count;
 		if (allFlowerObjects.Count < 1)
 		{
 			return;
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < swingCount; i++)
 		{
 			// Range excludes its maximum, so every flower left in the list may be picked.
-			int num2 = (int)this.unityRand.Range(0, allFlowerObjects.Count);
-			allFlowerObjects[num2].FireSwing();
-			allFlowerObjects.RemoveAt(num2);
+			int pick = (int)this.unityRand.Range(0, allFlowerObjects.Count);
+			allFlowerObjects[pick].FireSwing();
+			allFlowerObjects.RemoveAt(pick);
 		}
 	}
 }
