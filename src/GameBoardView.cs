@@ -137,12 +137,12 @@ public class GameBoardView : MonoBehaviour
 			newElement.transform.localRotation = Quaternion.identity;			
 		}
 
-		FlowerObject component = newElement.GetComponent<FlowerObject>();
-		if( component == null )
+		FlowerObject flowerObject = newElement.GetComponent<FlowerObject>();
+		if( flowerObject == null )
 			return null;
-		component.flower = elem;
+		flowerObject.flower = elem;
 		
-		return component;
+		return flowerObject;
 	}
 	
 	public ObstacleObject CreateObstacleObject(Obstacle elem, bool isEditor)
@@ -176,12 +176,12 @@ public class GameBoardView : MonoBehaviour
 			newElement.transform.localRotation = Quaternion.identity;		
 		}
 		
-		ObstacleObject component = newElement.GetComponent<ObstacleObject>();
-		if( component == null )
+		ObstacleObject obstacleObject = newElement.GetComponent<ObstacleObject>();
+		if( obstacleObject == null )
 			return null;
-		component.obstacle = elem;
+		obstacleObject.obstacle = elem;
 		
-		return component;
+		return obstacleObject;
 	}
 	
 	/// <summary>
@@ -214,8 +214,7 @@ public class GameBoardView : MonoBehaviour
 		int c = (int)((adjustPos.x) * cols / boardWidth);
 		int r = (int)((adjustPos.y) * rows / boardHeight);		
 		
-		GameCell cell = GamePlaySetting.gameBoard.GetCell(c, r);
-		return cell;
+		return GamePlaySetting.gameBoard.GetCell(c, r);
 	}
 	
 	
@@ -245,7 +244,6 @@ public class GameBoardView : MonoBehaviour
 		int c = (int)((adjustPos.x) * cols / boardWidth);
 		int r = (int)((adjustPos.y) * rows / boardHeight);		
 		
-		GameCell cell = GamePlaySetting.gameBoard.GetCell(c, r);
-		return cell;
+		return GamePlaySetting.gameBoard.GetCell(c, r);
 	}	
 }
