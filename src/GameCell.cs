@@ -11,35 +11,35 @@ public class GameCell
 		this.obstacleObject = null;
 	}
 	
-	public bool InsertFlowerObject(FlowerObject obj)
+	public bool InsertFlowerObject(FlowerObject flowerObject)
 	{
-		if (obj == null)
+		if (flowerObject == null)
 		{
 			return false;
 		}
-		if (obj.flower == null)
+		if (flowerObject.flower == null)
 		{
 			return false;
 		}
-		obj.flower.col = this.col;
-		obj.flower.row = this.row;
-		this.flowerObject = obj;
+		flowerObject.flower.col = this.col;
+		flowerObject.flower.row = this.row;
+		this.flowerObject = flowerObject;
 		return true;
 	}
 	
-	public bool InsertObstacleObject(ObstacleObject obj)
+	public bool InsertObstacleObject(ObstacleObject obstacleObject)
 	{
-		if (obj == null)
+		if (obstacleObject == null)
 		{
 			return false;
 		}
-		if (obj.obstacle == null)
+		if (obstacleObject.obstacle == null)
 		{
 			return false;
 		}
-		obj.obstacle.col = this.col;
-		obj.obstacle.row = this.row;
-		this.obstacleObject = obj;
+		obstacleObject.obstacle.col = this.col;
+		obstacleObject.obstacle.row = this.row;
+		this.obstacleObject = obstacleObject;
 		return true;
 	}
 	
@@ -95,23 +95,23 @@ public class GameCell
 	{
 		if (this.flowerObject != null && this.flowerObject.flower.colorType == colorType)
 		{
-			int num = 1;
+			int count = 1;
 			if (this.flowerObject.flower.flowerKind == Flower.FlowerKind.score)
 			{
 				switch (this.flowerObject.flower.bonusType)
 				{
 				case Flower.BonusType.score_bonus_1:
-					num++;
+					count++;
 					break;
 				case Flower.BonusType.score_bonus_2:
-					num += 2;
+					count += 2;
 					break;
 				case Flower.BonusType.score_bonus_3:
-					num += 3;
+					count += 3;
 					break;
 				}
 			}
-			return num;
+			return count;
 		}
 		return 0;
 	}
