@@ -409,16 +409,16 @@ public class FlowerObject : MonoBehaviour {
 		   && (newFlower.bonusType == flower.bonusType) )
 			return null;
 		
-		FlowerObject obj = view.CreateFlowerObject(newFlower, false);
-		if( obj != null )
+		FlowerObject newObject = view.CreateFlowerObject(newFlower, false);
+		if( newObject != null )
 		{
-			obj.DoAppearEffect();
+			newObject.DoAppearEffect();
 		}
 		
 		// Destroy is deferred to the end of the frame, so this object still exists when the caller
 		// gets the replacement.
 		Destroy(this.gameObject);
-		return obj;
+		return newObject;
 	}
 	
 }
