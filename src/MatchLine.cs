@@ -98,7 +98,7 @@ public class MatchLine {
 			
 			GameCell gameCell = GamePlaySetting.gameBoard.GetCell(col,row);
 			if(gameCell != null && gameCell.flowerObject != null){
-				if((int)gameCell.flowerObject.flower.colorType >= 2){
+				if(gameCell.flowerObject.flower.colorType >= Flower.ColorType.red){
 					return gameCell.flowerObject.flower.colorType;
 					
 				}
