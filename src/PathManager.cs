@@ -41,7 +41,7 @@ public class PathManager
     /// costs roughly O(n²) in cells. The returned array runs from the first step after the start up
     /// to the end cell, and never includes the start itself.
     /// </summary>
-    public static int[] FindPathArray(int startcol, int startrow, int endcol, int endrow, bool isLimit)
+    public static int[] FindPathArray(int startcol, int startrow, int endcol, int endrow, bool noLimit)
     {
         int curIndex = 0;         //initial
         Util.Log(startcol + "," + startrow + "," + endcol + "," + endrow);
@@ -76,30 +76,30 @@ public class PathManager
 
             if (curIndex == GetIndex(endcol, endrow)) break;
 
-            ExpandNode(curIndex, isLimit);
+            ExpandNode(curIndex, noLimit);
         }
 
-        int tIdx = GetIndex(endcol, endrow);
+        int pathIndex = GetIndex(endcol, endrow);
 
-        List<int> tArray = new List<int>();
+        List<int> path = new List<int>();
 
         // Only the end cell can still have no predecessor here, which means it was never reached.
-        if (previouses[tIdx] == -1)
+        if (previouses[pathIndex] == -1)
         {
             Util.Log("return null");
             return null;
         }
 
-        tArray.Insert(0, tIdx);
+        path.Insert(0, pathIndex);
         // The walk stops before adding the start cell. Example: on a path with start 0, then 1,
         // then 8, it yields [1, 8].
-        while (previouses[tIdx] != -1 && previouses[tIdx] != GetIndex(startcol, startrow))
+        while (previouses[pathIndex] != -1 && previouses[pathIndex] != GetIndex(startcol, startrow))
         {
-            tIdx = previouses[tIdx];
-            tArray.Insert(0, tIdx);
+            pathIndex = previouses[pathIndex];
+            path.Insert(0, pathIndex);
         }
 
-        return tArray.ToArray();
+        return path.ToArray();
     }
 
     /// <summary>
@@ -154,7 +154,7 @@ public class PathManager
     }
 
     /// <summary>
-    /// The parameter is named noLimit, but it receives FindPathArray's isLimit. Passing true lets
+    /// The parameter receives FindPathArray's noLimit. Passing true lets
     /// the search step into cells regardless of IsPassThroughCell.
     /// </summary>
     public static void ExpandNode(int index, bool noLimit)
