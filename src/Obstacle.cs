@@ -32,9 +32,9 @@ public class Obstacle {
 		
 	}
 	
-	public Obstacle(ObStacleType t, int col, int row){
+	public Obstacle(ObStacleType obstacleType, int col, int row){
 		this.col = col;
 		this.row = row;
-		obstacleType = t;
+		this.obstacleType = obstacleType;
 	}
 }

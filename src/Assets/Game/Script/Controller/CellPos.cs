@@ -13,10 +13,10 @@ namespace Assets.Game.Script.Controller
 		/// <summary>
 		/// First argument sets col, second sets row.
 		/// </summary>
-		public CellPos(int i,int p)
+		public CellPos(int col,int row)
 		{
-			col = i;
-				row = p;
+			this.col = col;
+				this.row = row;
 		}
 		public CellPos()
 		{
