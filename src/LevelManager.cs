@@ -463,20 +463,17 @@ public class LevelManager
 	/// </summary>
 	public string GetLevelDataPath(int level)
 	{
-		string file=Path.Combine(Application.dataPath, "Resources/LevelData/Data_"+level.ToString()+".xml");
-		return file;
+		return Path.Combine(Application.dataPath, "Resources/LevelData/Data_"+level.ToString()+".xml");
 	}
 	
 	public string GetLevelDataAssetPath(int level)
 	{
-		string file="LevelData/Data_"+level.ToString();
-		return file;
+		return "LevelData/Data_"+level.ToString();
 	}
 	
 	public string GetLevelPaneSpritePath(LevelData.LevelPaneType paneType)
 	{
-		string file="Images/PlayPanes/"+paneType.ToString();
-		return file;
+		return "Images/PlayPanes/"+paneType.ToString();
 	}
 	
 	public GameObject GetFlowerPrefab(Flower flower)
@@ -485,16 +482,13 @@ public class LevelManager
 		// The prefab name is kind_color, taken from the enum names. Renaming an enum value breaks
 		// the lookup, and Resources.Load then returns null.
 		string file = flower.flowerKind.ToString()+"_"+flower.colorType.ToString();
-		GameObject prefab= (GameObject)Resources.Load("Prefabs/FlowerPrefab/"+file, typeof(GameObject));		
-		return prefab;
+		return (GameObject)Resources.Load("Prefabs/FlowerPrefab/"+file, typeof(GameObject));
 	}
 	
 	public GameObject GetObstaclePrefab(Obstacle obstacle)
 	{
 		string file = obstacle.obstacleType.ToString();
-		GameObject prefab= (GameObject)Resources.Load("Prefabs/ObstaclePrefab/"+file, typeof(GameObject));
-		
-		return prefab;
+		return (GameObject)Resources.Load("Prefabs/ObstaclePrefab/"+file, typeof(GameObject));
 	}
 	
 	
@@ -506,8 +500,7 @@ public class LevelManager
 		int minute = second/60;
 		int sec=second%60;
 		
-		string resultString = string.Format("{0:00}:{1:00}",minute,sec);
-		return resultString;
+		return string.Format("{0:00}:{1:00}",minute,sec);
 	}
 	
 	//====================================================================
@@ -530,7 +523,7 @@ public class LevelManager
 	public void LoadLevelData(int level)
 	{
 		string file=GetLevelDataAssetPath(level);
-		Util.Log("LevelData Path -> "+file.ToString());
+		Util.Log("LevelData Path -> "+file);
 		
 		levelData= XmlUtil<LevelData>.LoadDataFromXmlAsset<LevelData>(file);
 	}
