@@ -21,16 +21,14 @@ public class XmlUtil<T> {
 	protected static string UTF8ByteArrayToString(Byte[] characters) 
 	{ 
 		UTF8Encoding encoding = new UTF8Encoding(); 
-		String constructedString = encoding.GetString(characters); 
-		return (constructedString); 
+		return encoding.GetString(characters); 
 	} 
 
 	// convert string to UTF8 Array
 	protected static Byte[] StringToUTF8ByteArray(String pXmlString) 
 	{ 
 		UTF8Encoding encoding = new UTF8Encoding(); 
-		Byte[] byteArray = encoding.GetBytes(pXmlString); 
-		return byteArray; 
+		return encoding.GetBytes(pXmlString); 
 	}
 
 	// load data object T from xml file by asset path
