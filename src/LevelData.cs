@@ -64,9 +64,9 @@ public class LevelData
 	public void ResetCurValue()
 	{
 		this.scoreGoal.curValue = 0;
-		foreach (FlowerGoal current in this.flowerGoals)
+		foreach (FlowerGoal flowerGoal in this.flowerGoals)
 		{
-			current.curValue = 0;
+			flowerGoal.curValue = 0;
 		}
 		this.lineGoal.curValue  = 0;
 		this.comboGoal.curValue = 0;
