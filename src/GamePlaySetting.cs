@@ -80,7 +80,7 @@ public class GamePlaySetting
 	
 	//1:red 2:pink 3:white 4:yellow
 	public static int[] play_flower_count = new int[4];
-	public static int[] play_item_use_count = new int[11];
+	public static int[] play_item_use_count = new int[(int)GameItem.ItemType.item_max];
 	
 	public static int appearCount=3;
 	public static bool  more_flower_after_end=false;
