@@ -595,7 +595,7 @@ public class BonusPlayManager : MonoBehaviour
         GameObject effectObj = (GameObject)Instantiate(Resources.Load("Prefabs/FlowerPrefab/effect_" + colorType.ToString()), Vector3.zero, Quaternion.identity);
 
         effectObj.transform.position = from;
-        SoundManager.PlaySound(2);
+        SoundManager.PlaySound((int)SoundIndex.SoundIdx.flowerget_soundeffect);
         iTween.MoveTo(effectObj, iTween.Hash("time", delayTime, "easetype", "easeOutQuart", "position", to, "isLocal", false));
         iTween.ScaleTo(effectObj, iTween.Hash("time", delayTime, "easetype", "easeOutQuart", "scale", new Vector3(0.8f, 0.8f, 0.8f), "isLocal", false));
         if (delayTime > 0)
@@ -608,7 +608,7 @@ public class BonusPlayManager : MonoBehaviour
         GameObject effectObj = (GameObject)Instantiate(Resources.Load("Prefabs/FlowerPrefab/effect_" + colorType.ToString()), Vector3.zero, Quaternion.identity);
 
         effectObj.transform.position = from;
-        SoundManager.PlaySound(2);
+        SoundManager.PlaySound((int)SoundIndex.SoundIdx.flowerget_soundeffect);
         iTween.ScaleTo(effectObj, iTween.Hash("time", delayTime, "easetype", "easeOutQuart", "scale", new Vector3(0.1f, 0.1f, 0.1f), "isLocal", false));
         if (delayTime > 0)
             yield return new WaitForSeconds(delayTime);
@@ -624,7 +624,7 @@ public class BonusPlayManager : MonoBehaviour
             createdObject = Instantiate(Resources.Load("Prefabs/Effect/ScoreEffectPanel"), Vector3.zero, Quaternion.identity) as GameObject;
             createdObject.transform.position = pos;
 
-            SoundManager.PlaySound(6);
+            SoundManager.PlaySound((int)SoundIndex.SoundIdx.score_effect_sound);
             ScoreEffect scoreEffect_obj = createdObject.GetComponent<ScoreEffect>();
 
             scoreEffect_obj.ShowEffect(score_vale, flower);
@@ -818,7 +818,7 @@ public class BonusPlayManager : MonoBehaviour
 
                 selectedFlower = cell.flowerObject;
                 cell.flowerObject.SelectFlower(true);
-                SoundManager.PlaySound(1);
+                SoundManager.PlaySound((int)SoundIndex.SoundIdx.pickflower_soundeffect);
                 GamePlaySetting.gameBoard.FindNears(cell.col, cell.row);
                 ShowUnreachableCells(true);
                 isCellMoving = true;
@@ -858,7 +858,7 @@ public class BonusPlayManager : MonoBehaviour
         {
             selectedFlower = cell.flowerObject;
             selectedFlower.SelectFlower(true);
-            SoundManager.PlaySound(1);
+            SoundManager.PlaySound((int)SoundIndex.SoundIdx.pickflower_soundeffect);
             GamePlaySetting.gameBoard.FindNears(cell.col, cell.row);
             ShowUnreachableCells(true);
             // Bombs and pollen sacs can land on any cell, so the unreachable markers just drawn
@@ -936,7 +936,7 @@ public class BonusPlayManager : MonoBehaviour
             if (selectedFlower.flower.flowerKind == Flower.FlowerKind.bomb || selectedFlower.flower.flowerKind == Flower.FlowerKind.pollen_sac)
             {
                 Util.Log("move from " + selectedFlower.flower.col + ", " + selectedFlower.flower.row + "  to " + cell.col + ", " + cell.row);
-                SoundManager.PlaySound(1);
+                SoundManager.PlaySound((int)SoundIndex.SoundIdx.pickflower_soundeffect);
                 lastMovingCell = cell;
                 lastMovingFlower = selectedFlower.flower;
                 selectedFlower.DestroyFlower();
@@ -951,7 +951,7 @@ public class BonusPlayManager : MonoBehaviour
                 Util.Log("move from " + selectedFlower.flower.col + ", " + selectedFlower.flower.row + "  to " + cell.col + ", " + cell.row);
                 if (!GamePlaySetting.gameBoard.MoveFlowerObject(selectedFlower.flower.col, selectedFlower.flower.row, cell.col, cell.row))
                     return false;
-                SoundManager.PlaySound(1);
+                SoundManager.PlaySound((int)SoundIndex.SoundIdx.pickflower_soundeffect);
                 lastMovingCell = cell;
                 lastMovingFlower = selectedFlower.flower;
                 selectedFlower.SelectFlower(false);
@@ -1149,16 +1149,16 @@ public class BonusPlayManager : MonoBehaviour
             // Warning music plays for the last 20000 ms (20 s).
             if (GamePlaySetting.play_time_remind <= 20000)
             {
-                SoundManager.PlayMusic(6, true);
+                SoundManager.PlayMusic((int)SoundIndex.MusicIdx.playback_time_warning, true);
             }
             else
             {
-                SoundManager.StopMusic(6);
+                SoundManager.StopMusic((int)SoundIndex.MusicIdx.playback_time_warning);
             }
         }
         else
         {
-            SoundManager.StopMusic(6);
+            SoundManager.StopMusic((int)SoundIndex.MusicIdx.playback_time_warning);
         }
         GamePlaySetting.startTime = DateTime.Now;
     }
@@ -1205,13 +1205,13 @@ public class BonusPlayManager : MonoBehaviour
     // after play of sound.
     public void LoadMusic()
     {
-        SoundManager.StopMusic(0);
+        SoundManager.StopMusic((int)SoundIndex.MusicIdx.background_music);
 
         // The result is one of five tracks, index 7 to 11; for example a roll of 583 gives 583 % 5
         // = 3, so track 10.
         int n_rand = UnityEngine.Random.Range(0, 1000);
         n_rand %= 5;
-        n_rand += 7;
+        n_rand += (int)SoundIndex.MusicIdx.playback_bonus_music1;
         SoundManager.PlayMusic(n_rand, true);
         GameSetting.background_sound_index = n_rand;
     }
@@ -1304,7 +1304,7 @@ public class BonusPlayManager : MonoBehaviour
     {
         isLockedButton = false;
         GamePlaySetting.isPaused = false;
-        SoundManager.PlaySound(0);
+        SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
     }
 
     public void OnPauseGame()
@@ -1315,14 +1315,14 @@ public class BonusPlayManager : MonoBehaviour
         if (GameManager.Instance.isDisableLevelSelect) return;
         isLockedButton = true;
         GamePlaySetting.isPaused = true;
-        SoundManager.PlaySound(0);
+        SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
         pauseDialog.ShowDialog();
     }
 
     public void QuitGameButton()
     {
         isLockedButton = false;
-        SoundManager.PlaySound(0);
+        SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
         GameManager.Instance.level_select_status = GameManager.LevelSelectStatus.end_bonus_play_status;
         GameManager.Instance.LoadScene("StartScene", "LevelSelectScene");
     }

@@ -162,7 +162,7 @@ public class GamePlayManager : MonoBehaviour
         {
             Util.Log("Show complete dialog");
             GamePlaySetting.isHeroMode = true;
-            SoundManager.PlaySound(5);
+            SoundManager.PlaySound((int)SoundIndex.SoundIdx.game_middle_success);
             levelCompleteDialogObject.ShowDialog();
             return true;
         }
@@ -254,11 +254,11 @@ public class GamePlayManager : MonoBehaviour
                 if (GamePlaySetting.play_time_remind <= 5000 && GamePlaySetting.play_time_remind>0)
                 {
                     limitParticle.gameObject.SetActive(true);
-                    SoundManager.PlayMusic(6, true);
+                    SoundManager.PlayMusic((int)SoundIndex.MusicIdx.playback_time_warning, true);
                 }
                 else
                 {
-                    SoundManager.StopMusic(6);
+                    SoundManager.StopMusic((int)SoundIndex.MusicIdx.playback_time_warning);
                     limitParticle.gameObject.SetActive(false);
                 }
             }
@@ -597,7 +597,7 @@ public class GamePlayManager : MonoBehaviour
 
                 this.selectedFlower = cell.flowerObject;
                 cell.flowerObject.SelectFlower(true);
-                SoundManager.PlaySound(1);
+                SoundManager.PlaySound((int)SoundIndex.SoundIdx.pickflower_soundeffect);
 
                 GamePlaySetting.gameBoard.FindNears(cell.col, cell.row);
                 ShowUnreachableCells(true);
@@ -631,7 +631,7 @@ public class GamePlayManager : MonoBehaviour
         {
             this.selectedFlower = cell.flowerObject;
             this.selectedFlower.SelectFlower(true);
-            SoundManager.PlaySound(1);
+            SoundManager.PlaySound((int)SoundIndex.SoundIdx.pickflower_soundeffect);
             GamePlaySetting.gameBoard.FindNears(cell.col, cell.row);
 
             ShowUnreachableCells(true);
@@ -711,7 +711,7 @@ public class GamePlayManager : MonoBehaviour
             {
                 Util.Log("move from " + this.selectedFlower.flower.col + ", " + this.selectedFlower.flower.row + "  to " + cell.col + ", " + cell.row);
 
-                SoundManager.PlaySound(1);
+                SoundManager.PlaySound((int)SoundIndex.SoundIdx.pickflower_soundeffect);
 
 
                 lastMovingCell = cell;
@@ -736,7 +736,7 @@ public class GamePlayManager : MonoBehaviour
                     if (!GamePlaySetting.gameBoard.MoveFlowerObject(this.selectedFlower.flower.col, this.selectedFlower.flower.row, cell.col, cell.row))
                         return false;
 
-                    SoundManager.PlaySound(1);
+                    SoundManager.PlaySound((int)SoundIndex.SoundIdx.pickflower_soundeffect);
 
                     lastMovingCell = cell;
                     lastMovingFlower = this.selectedFlower.flower;
@@ -1345,7 +1345,7 @@ public class GamePlayManager : MonoBehaviour
     {
         GameObject effectObj = (GameObject)Instantiate(Resources.Load("Prefabs/FlowerPrefab/effect_" + colorType.ToString()), Vector3.zero, Quaternion.identity);
         effectObj.transform.position = from;
-        SoundManager.PlaySound(2);
+        SoundManager.PlaySound((int)SoundIndex.SoundIdx.flowerget_soundeffect);
 
         iTween.MoveTo(effectObj, iTween.Hash("time", delayTime, "easetype", "easeOutQuart", "position", to, "isLocal", false));
         iTween.ScaleTo(effectObj, iTween.Hash("time", delayTime, "easetype", "easeOutQuart", "scale", new Vector3(0.8f, 0.8f, 0.8f), "isLocal", false));
@@ -1362,7 +1362,7 @@ public class GamePlayManager : MonoBehaviour
     {
         GameObject effectObj = (GameObject)Instantiate(Resources.Load("Prefabs/FlowerPrefab/effect_" + colorType.ToString()), Vector3.zero, Quaternion.identity);
         effectObj.transform.position = from  ;
-        SoundManager.PlaySound(2);
+        SoundManager.PlaySound((int)SoundIndex.SoundIdx.flowerget_soundeffect);
 
         iTween.ScaleTo(effectObj, iTween.Hash("time", delayTime, "easetype", "easeOutQuart", "scale", new Vector3(0.1f, 0.1f, 0.1f), "isLocal", false));
 
@@ -1382,7 +1382,7 @@ public class GamePlayManager : MonoBehaviour
         {
             createdObject = Instantiate(Resources.Load("Prefabs/Effect/ScoreEffectPanel"), Vector3.zero, Quaternion.identity) as GameObject;
             createdObject.transform.position = pos;
-            SoundManager.PlaySound(6);
+            SoundManager.PlaySound((int)SoundIndex.SoundIdx.score_effect_sound);
             ScoreEffect scoreEffect_obj = createdObject.GetComponent<ScoreEffect>() as ScoreEffect;
             scoreEffect_obj.ShowEffect(score_vale, flower);
         }
@@ -1545,7 +1545,7 @@ public class GamePlayManager : MonoBehaviour
 
         SoundManager.StopAllMusic();
         
-        SoundManager.PlaySound(4);
+        SoundManager.PlaySound((int)SoundIndex.SoundIdx.game_over_effect);
 
         this.gameOverDialog.ShowDialog();
 
@@ -2067,7 +2067,7 @@ public class GamePlayManager : MonoBehaviour
         // Resume unlocks the buttons that pause locked.
         isLockedButton = false;
         GamePlaySetting.isPaused = false;
-        SoundManager.PlaySound(0);
+        SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 
     }
 
@@ -2080,7 +2080,7 @@ public class GamePlayManager : MonoBehaviour
             return;
         this.isLockedButton = true;
         GamePlaySetting.isPaused = true;
-        SoundManager.PlaySound(0);
+        SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
         this.pauseDialog.ShowDialog();
     }
     public void QuitGameButton()
@@ -2095,7 +2095,7 @@ public class GamePlayManager : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
         Singleton<AdManager>.Instance.ShowFullScreenAds();
 
-        SoundManager.PlaySound(0);
+        SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
         Singleton<GameManager>.Instance.level_select_status = GameManager.LevelSelectStatus.enter_status;
         Singleton<GameManager>.Instance.LoadScene("StartScene", "LevelSelectScene");
     }
@@ -2125,7 +2125,7 @@ public class GamePlayManager : MonoBehaviour
         // track 3. Index 0 is never used for background music.
         int rand = UnityEngine.Random.Range(0, 1000);
         rand = rand % 5;
-        rand = rand + 1;    // Music Index must be greater then 0
+        rand = rand + (int)SoundIndex.MusicIdx.playback_music1;    // Music Index must be greater then 0
         SoundManager.PlayMusic(rand, true);
         // The chosen track is stored so other screens can learn which background music is playing.
         GameSetting.background_sound_index = rand;

@@ -145,7 +145,7 @@ public class GameWinDialog : MonoBehaviour {
 	private IEnumerator ShowDialogCoroutine( int level, int score, int best_score, int best_combo, int earned_coin, int stars)
 	{
 		SoundManager.StopAllMusic();
-		SoundManager.PlaySound( 3 );
+		SoundManager.PlaySound( (int)SoundIndex.SoundIdx.game_win_effect );
 		
 		levelText.text = "Level " + level.ToString();
 		Util.Log( levelText.text );
@@ -184,7 +184,7 @@ public class GameWinDialog : MonoBehaviour {
 
 		yield return new WaitForSeconds(1f);
 		
-		SoundManager.PlayMusic( 0, true );	
+		SoundManager.PlayMusic( (int)SoundIndex.MusicIdx.background_music, true );	
 		
 		
 		isLoading = false;

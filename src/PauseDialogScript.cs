@@ -67,7 +67,7 @@ public class PauseDialogScript : MonoBehaviour {
 		GameSetting.MuteMusic (	musicMuteButton.value	);
 		
 		// Plays a click sound after changing the mute state, so it honours the new setting.
-		SoundManager.PlaySound	(	0	);
+		SoundManager.PlaySound	(	(int)SoundIndex.SoundIdx.click_soundeffect	);
 	}
 	
 	public void		OnMuteSound	(	)
@@ -75,7 +75,7 @@ public class PauseDialogScript : MonoBehaviour {
 		SoundManager.MuteSound(	soundMuteButton.value	);
 		GameSetting.MuteSound(	soundMuteButton.value	);
 		
-		SoundManager.PlaySound	(	0	);
+		SoundManager.PlaySound	(	(int)SoundIndex.SoundIdx.click_soundeffect	);
 	}
 
 	/// <summary>
