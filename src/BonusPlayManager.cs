@@ -654,7 +654,7 @@ public class BonusPlayManager : MonoBehaviour
             // The coin label is refreshed one frame after the banner appears.
             yield return null;
             UpdateCoinData();
-            yield return new WaitForSeconds(1 * 1f);
+            yield return new WaitForSeconds(1f);
             getCoinEffect.SetActive(false);
         }
     }
@@ -666,7 +666,7 @@ public class BonusPlayManager : MonoBehaviour
         {
             getLineText.text = GamePlaySetting.get_max_direction.ToString() + " Lines";
             getLinesEffect.SetActive(true);
-            yield return new WaitForSeconds(1 * 1f);
+            yield return new WaitForSeconds(1f);
             getLinesEffect.SetActive(false);
         }
     }
@@ -678,7 +678,7 @@ public class BonusPlayManager : MonoBehaviour
         {
             getFlowerEffectText.text = GamePlaySetting.get_max_line.ToString() + " Flowers";
             getFlowerEffect.SetActive(true);
-            yield return new WaitForSeconds(1 * 1f);
+            yield return new WaitForSeconds(1f);
             getFlowerEffect.SetActive(false);
         }
         yield return null;
@@ -694,7 +694,7 @@ public class BonusPlayManager : MonoBehaviour
             {
                 getComboText.text = GamePlaySetting.play_combo.ToString() + " Combo";
                 getComboEffect.SetActive(true);
-                yield return new WaitForSeconds(1 * 1f);
+                yield return new WaitForSeconds(1f);
                 getComboEffect.SetActive(false);
             }
             prev_combo = GamePlaySetting.play_combo;
@@ -1196,7 +1196,6 @@ public class BonusPlayManager : MonoBehaviour
         else
         {
             // Outside play the interval is cleared, so a swing fires at once when play resumes.
-            updateMilisecond = 0;
             updateMilisecond = 0;
             beforeTime = DateTime.Now;
         }
