@@ -674,7 +674,7 @@ public class BonusPlayManager : MonoBehaviour
     IEnumerator DoAwardFlowersLinesEffect()
     {
         // Flower banners appear only for lines longer than four.
-        if (GamePlaySetting.get_max_line > 4 && !getFlowerEffect.activeSelf)
+        if (GamePlaySetting.get_max_line > RuleManager.LINE_LENGTH && !getFlowerEffect.activeSelf)
         {
             getFlowerEffectText.text = GamePlaySetting.get_max_line.ToString() + " Flowers";
             getFlowerEffect.SetActive(true);

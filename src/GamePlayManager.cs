@@ -1429,7 +1429,7 @@ public class GamePlayManager : MonoBehaviour
     IEnumerator DoAwardFlowersLinesEffect()
     {
 
-        if(GamePlaySetting.get_max_line > 4 && getFlowerEffect.activeSelf==false)
+        if(GamePlaySetting.get_max_line > RuleManager.LINE_LENGTH && getFlowerEffect.activeSelf==false)
         {
             getFlowerEffectText.text = GamePlaySetting.get_max_line.ToString() + " Flowers";
             getFlowerEffect.SetActive(true);
