@@ -1383,7 +1383,7 @@ public class GamePlayManager : MonoBehaviour
             createdObject = Instantiate(Resources.Load("Prefabs/Effect/ScoreEffectPanel"), Vector3.zero, Quaternion.identity) as GameObject;
             createdObject.transform.position = pos;
             SoundManager.PlaySound((int)SoundIndex.SoundIdx.score_effect_sound);
-            ScoreEffect scoreEffect_obj = createdObject.GetComponent<ScoreEffect>() as ScoreEffect;
+            ScoreEffect scoreEffect_obj = createdObject.GetComponent<ScoreEffect>();
             scoreEffect_obj.ShowEffect(score_vale, flower);
         }
         yield return null;

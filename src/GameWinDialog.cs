@@ -96,7 +96,7 @@ public class GameWinDialog : MonoBehaviour {
         Texture2D texture = userPhotoTexture as Texture2D;		
         if (texture == null)
         {
-            photoTex.mainTexture = (Texture)(Resources.Load("Images/LevelPack/UserPhoto") as Texture2D);
+            photoTex.mainTexture = Resources.Load("Images/LevelPack/UserPhoto") as Texture2D;
         }
         else
         {
@@ -128,7 +128,7 @@ public class GameWinDialog : MonoBehaviour {
 		
         if (friendInfo.user_photo_texture == null)
         {
-            photoTex.mainTexture = (Texture)(Resources.Load("Images/LevelPack/UserPhoto") as Texture2D);
+            photoTex.mainTexture = Resources.Load("Images/LevelPack/UserPhoto") as Texture2D;
         }
         else
         {
