@@ -466,9 +466,9 @@ public class BonusPlayManager : MonoBehaviour
         Vector3 curPos = Vector3.zero;
         for (int i = 0; i < deletedFlowerObjects.Count; ++i)
         {
-            Flower temp = deletedFlowerObjects[i];
-            curPos.x = gameBoardView.flowerContainer.transform.position.x + FlowerObject.GetCellPosition(temp.col, temp.row).x;
-            curPos.y = gameBoardView.flowerContainer.transform.position.y + FlowerObject.GetCellPosition(temp.col, temp.row).y;
+            Flower flower = deletedFlowerObjects[i];
+            curPos.x = gameBoardView.flowerContainer.transform.position.x + FlowerObject.GetCellPosition(flower.col, flower.row).x;
+            curPos.y = gameBoardView.flowerContainer.transform.position.y + FlowerObject.GetCellPosition(flower.col, flower.row).y;
 
             Vector3 toPos = curPos;
             toPos.y -= 0.45f;
@@ -490,9 +490,9 @@ public class BonusPlayManager : MonoBehaviour
         
         for (int i = 0; i < deletedFlowerObjects.Count; ++i)
         {
-            Flower temp = deletedFlowerObjects[i];
-            curPos.x = gameBoardView.flowerContainer.transform.position.x + FlowerObject.GetCellPosition(temp.col, temp.row).x;
-            curPos.y = gameBoardView.flowerContainer.transform.position.y + FlowerObject.GetCellPosition(temp.col, temp.row).y;
+            Flower flower = deletedFlowerObjects[i];
+            curPos.x = gameBoardView.flowerContainer.transform.position.x + FlowerObject.GetCellPosition(flower.col, flower.row).x;
+            curPos.y = gameBoardView.flowerContainer.transform.position.y + FlowerObject.GetCellPosition(flower.col, flower.row).y;
 
             // A single flower shows the whole get_scores, so the rounding above does not apply to
             // it.
@@ -505,7 +505,7 @@ public class BonusPlayManager : MonoBehaviour
 
             // Popups are awaited one after another, but CreateScoreEffect yields only one frame,
             // so they appear staggered by a frame each.
-            yield return StartCoroutine(CreateScoreEffect(step_value, curPos, temp));
+            yield return StartCoroutine(CreateScoreEffect(step_value, curPos, flower));
         }
         yield return null;
     }

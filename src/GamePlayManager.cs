@@ -1211,30 +1211,30 @@ public class GamePlayManager : MonoBehaviour
 
         for (int i = 0; i < deletedFlowerObjects.Count; i++)
         {
-            Flower temp = deletedFlowerObjects[i];
+            Flower flower = deletedFlowerObjects[i];
 
-            if (temp.flowerKind == Flower.FlowerKind.general || temp.flowerKind == Flower.FlowerKind.score || temp.flowerKind == Flower.FlowerKind.coin || temp.flowerKind == Flower.FlowerKind.fairy)
+            if (flower.flowerKind == Flower.FlowerKind.general || flower.flowerKind == Flower.FlowerKind.score || flower.flowerKind == Flower.FlowerKind.coin || flower.flowerKind == Flower.FlowerKind.fairy)
             {
                 
-                LevelTargetElement targetElem = targetPanel.GetTargetPanelPosition(targetPanel.FlowerTypeToGoalType( temp.colorType));
+                LevelTargetElement targetElem = targetPanel.GetTargetPanelPosition(targetPanel.FlowerTypeToGoalType( flower.colorType));
                 Vector3 toPos;
                 // Flowers with no matching goal on the target panel get no flying pickup effect.
                 if (targetElem == null)
                 {
-                    curPos.x = gameBoardView.flowerContainer.transform.position.x + FlowerObject.GetCellPosition(temp.col, temp.row).x;
-                    curPos.y = gameBoardView.flowerContainer.transform.position.y + FlowerObject.GetCellPosition(temp.col, temp.row).y;
+                    curPos.x = gameBoardView.flowerContainer.transform.position.x + FlowerObject.GetCellPosition(flower.col, flower.row).x;
+                    curPos.y = gameBoardView.flowerContainer.transform.position.y + FlowerObject.GetCellPosition(flower.col, flower.row).y;
                     toPos = curPos ;
                     toPos.y -= 0.45f; 
                 }
                 else
                 {
-                    curPos.x = gameBoardView.flowerContainer.transform.position.x + FlowerObject.GetCellPosition(temp.col, temp.row).x;
-                    curPos.y = gameBoardView.flowerContainer.transform.position.y + FlowerObject.GetCellPosition(temp.col, temp.row).y;
+                    curPos.x = gameBoardView.flowerContainer.transform.position.x + FlowerObject.GetCellPosition(flower.col, flower.row).x;
+                    curPos.y = gameBoardView.flowerContainer.transform.position.y + FlowerObject.GetCellPosition(flower.col, flower.row).y;
                     toPos = targetElem.gameObject.transform.position ;
                     toPos.y -=  0.45f ; 
                     // The flying flower is started but not awaited. The 0.7 s flight overlaps the
                     // rest of the removal.
-                    StartCoroutine(DoEffectPickFlower(temp.colorType, curPos, toPos, 0.7f));
+                    StartCoroutine(DoEffectPickFlower(flower.colorType, curPos, toPos, 0.7f));
                 }
                   
                 
@@ -1263,10 +1263,10 @@ public class GamePlayManager : MonoBehaviour
 
         for (int i = 0; i < deletedFlowerObjects.Count; i++)
         {
-            Flower temp = deletedFlowerObjects[i];
+            Flower flower = deletedFlowerObjects[i];
             
-            curPos.x = gameBoardView.flowerContainer.transform.position.x + FlowerObject.GetCellPosition(temp.col, temp.row).x;
-            curPos.y = gameBoardView.flowerContainer.transform.position.y + FlowerObject.GetCellPosition(temp.col, temp.row).y;
+            curPos.x = gameBoardView.flowerContainer.transform.position.x + FlowerObject.GetCellPosition(flower.col, flower.row).x;
+            curPos.y = gameBoardView.flowerContainer.transform.position.y + FlowerObject.GetCellPosition(flower.col, flower.row).y;
 
 
             // The last flower (a lone one too) shows the rest of the total, so the popups add up to it.
@@ -1283,7 +1283,7 @@ public class GamePlayManager : MonoBehaviour
 
             // Each popup is awaited in turn, so score popups appear one after another rather than
             // all at once.
-            yield return StartCoroutine(CreateScoreEffect(step_value, curPos, temp));
+            yield return StartCoroutine(CreateScoreEffect(step_value, curPos, flower));
         }
 
         yield return null;
@@ -1908,12 +1908,12 @@ public class GamePlayManager : MonoBehaviour
                             marker.transform.parent = this.markerContainer.transform;
                             marker.transform.localScale = Vector3.one;
                             marker.transform.rotation = Quaternion.identity;
-                            UnReachedMarker b = marker.GetComponent<UnReachedMarker>();
-                            if (b != null)
+                            UnReachedMarker unreachedMarker = marker.GetComponent<UnReachedMarker>();
+                            if (unreachedMarker != null)
                             {
-                                b.col = i;
-                                b.row = j;
-                                b.UpdateCell();
+                                unreachedMarker.col = i;
+                                unreachedMarker.row = j;
+                                unreachedMarker.UpdateCell();
                             }
                         }
                     }
