@@ -603,7 +603,7 @@ public class BonusPlayManager : MonoBehaviour
         DestroyObject(effectObj);
     }
 
-    IEnumerator DoEffectPickFlower1(Flower.ColorType colorType, Vector3 from, Vector3 to, float delayTime)
+    IEnumerator DoEffectShrinkFlower(Flower.ColorType colorType, Vector3 from, Vector3 to, float delayTime)
     {
         GameObject effectObj = (GameObject)Instantiate(Resources.Load("Prefabs/FlowerPrefab/effect_" + colorType.ToString()), Vector3.zero, Quaternion.identity);
 

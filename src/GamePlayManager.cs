@@ -1358,7 +1358,7 @@ public class GamePlayManager : MonoBehaviour
         DestroyObject(effectObj);
     }
 
-    IEnumerator DoEffectPickFlower1(Flower.ColorType colorType, Vector3 from, Vector3 to, float delayTime)
+    IEnumerator DoEffectShrinkFlower(Flower.ColorType colorType, Vector3 from, Vector3 to, float delayTime)
     {
         GameObject effectObj = (GameObject)Instantiate(Resources.Load("Prefabs/FlowerPrefab/effect_" + colorType.ToString()), Vector3.zero, Quaternion.identity);
         effectObj.transform.position = from  ;
