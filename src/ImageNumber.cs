@@ -25,7 +25,7 @@ public class ImageNumber : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if(GetCurrentDigit() != number){
+		if(GetCurrentNumber() != number){
 			UpdateNumber();
 		}
 	}
@@ -64,14 +64,14 @@ public class ImageNumber : MonoBehaviour {
 		// significant digit leftmost.
 		for(int i = digits.Length - 1 ; i >= 0 ; --i){	
 			int digit = digits[i];
-			GameObject _obj = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
-			SpriteRenderer _sp = _obj.GetComponent<SpriteRenderer>();
-			_sp.sprite = numberSprites[digit];
-			_obj.transform.parent = this.transform;
-			_obj.transform.localPosition = pos;
+			GameObject digitObject = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
+			SpriteRenderer digitRenderer = digitObject.GetComponent<SpriteRenderer>();
+			digitRenderer.sprite = numberSprites[digit];
+			digitObject.transform.parent = this.transform;
+			digitObject.transform.localPosition = pos;
 
 			pos.x += offset;
-			realSprites.Add(_sp.sprite);
+			realSprites.Add(digitRenderer.sprite);
 		}
 	}
 
@@ -99,7 +99,7 @@ public class ImageNumber : MonoBehaviour {
 	/// Reads the displayed value back from the sprites. It returns -1 when nothing is drawn, which
 	/// forces the first build. Sprites run most significant first, so [1, 2, 3] reads 100 + 20 + 3.
 	/// </summary>
-	private int GetCurrentDigit()
+	private int GetCurrentNumber()
 	{
 		int number = 0;
 		int digit = 0;
