@@ -147,9 +147,9 @@ public class GameOverDialog : MonoBehaviour {
 				newElem.transform.localScale = Vector3.one;
 				
 				// Set Elem and Start Initialize
-				LevelTargetElem1 component = newElem.GetComponent<LevelTargetElem1>();
+				LevelTargetElem1 targetElem = newElem.GetComponent<LevelTargetElem1>();
 
-                StartCoroutine( component.UpdateTargetValue(value, count) );
+                StartCoroutine( targetElem.UpdateTargetValue(value, count) );
 			}
 		}
 	}

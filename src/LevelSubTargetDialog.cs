@@ -40,9 +40,9 @@ public class LevelSubTargetDialog : MonoBehaviour {
 	
 	void SetSubTargets( bool IsRemoveAllGrass, bool IsRemoveAllthistle, bool IsRemoveAllVine )
 	{
-		foreach( GameObject obj in Targets_Icons )
+		foreach( GameObject iconGroup in Targets_Icons )
 		{
-			obj.gameObject.SetActive( false );
+			iconGroup.gameObject.SetActive( false );
 		}
 		// Icons are set only when there are exactly three sprites and three icon groups, indexed
 		// as grass, thistle and vine.

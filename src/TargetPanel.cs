@@ -164,16 +164,16 @@ public class TargetPanel : MonoBehaviour {
 			// Walks children back to front, because unparenting one removes it from the child list
 			// and would shift the indices still to visit.
 			for(int i = target.transform.childCount - 1; i >= 0 ; --i){
-				GameObject original = target.transform.GetChild(i).gameObject;
+				GameObject child = target.transform.GetChild(i).gameObject;
 				// Destroy is deferred to the end of the frame, so detaching removes the old
 				// element from the slot immediately. Edit mode needs DestroyImmediate instead.
-				original.transform.parent = null;
+				child.transform.parent = null;
 
 				if(target != null){
 					if(isEditor){
-						DestroyImmediate(original);
+						DestroyImmediate(child);
 					}else{
-						Destroy(original);
+						Destroy(child);
 					}
 				}
 			}

@@ -26,11 +26,11 @@ public class TimeBarProgress : MonoBehaviour {
 			progressTrans.localScale = new Vector3(0.0f, 1, 1);
 			timeValue.text = LevelManager.Instance().TimeLimitToString(GamePlaySetting.bonus_play_time/1000);
 		}else{
-			float timeValueRemained = GamePlaySetting.bonus_play_time - GamePlaySetting.play_time_remind;
+			float timeValueUsed = GamePlaySetting.bonus_play_time - GamePlaySetting.play_time_remind;
 			
 			// For example, bonus 30000 with 12000 remaining gives 18000 / 30000 = 0.6. The result
 			// is clamped to [0, 1].
-			float progressValue = timeValueRemained / GamePlaySetting.bonus_play_time;
+			float progressValue = timeValueUsed / GamePlaySetting.bonus_play_time;
 			
 			if(progressValue >= 1.0f){
 				progressValue = 1.0f;
