@@ -21,14 +21,14 @@ public class TargetPanel : MonoBehaviour {
 	public GameObject[] 			levelTarget4 = new GameObject[4];
 	public GameObject[] 			levelTarget5 = new GameObject[5];
 	/// <summary>
-	/// Each goal type may be added only once. A repeated type in tempList makes Dictionary.Add
+	/// Each goal type may be added only once. A repeated type in targetTypes makes Dictionary.Add
 	/// throw.
 	/// </summary>
 	private Dictionary<LevelTargetElement.LevelTargetType, LevelTargetElement> levelTargetElements = new Dictionary<LevelTargetElement.LevelTargetType, LevelTargetElement>();
 	/// <summary>
 	/// Goal types in display order. Index i picks both the prefab and the slot in the parent array.
 	/// </summary>
-	private List<LevelTargetElement.LevelTargetType> tempList = new List<LevelTargetElement.LevelTargetType>();
+	private List<LevelTargetElement.LevelTargetType> targetTypes = new List<LevelTargetElement.LevelTargetType>();
 	private int totalTargets = 0;
 
 	/// <summary>
@@ -51,7 +51,7 @@ public class TargetPanel : MonoBehaviour {
 
 	/// <summary>
 	/// Order matters. ResetAllTargets clears old children and both collections before the Init*
-	/// methods refill tempList, and totalTargets must be set before GetPrefabParentList is used.
+	/// methods refill targetTypes, and totalTargets must be set before GetPrefabParentList is used.
 	/// </summary>
 	public void InitTargetPanel(LevelData levelData, bool isEditor, PanelType panelType = PanelType.play_top_panel)
 	{		
@@ -71,10 +71,10 @@ public class TargetPanel : MonoBehaviour {
 
 		// Chooses the slot array. For example, 3 goals use levelTarget3 with slots [0], [1] and
 		// [2].
-		totalTargets = this.tempList.Count;
+		totalTargets = this.targetTypes.Count;
 
-		for(int i = 0 ; i < tempList.Count; ++i){
-			LevelTargetElement.LevelTargetType type = tempList[i];
+		for(int i = 0 ; i < targetTypes.Count; ++i){
+			LevelTargetElement.LevelTargetType type = targetTypes[i];
 			string file_path = type.ToString() + "_elem";
 
 			// The play screen loads "<type>_elem" and level select loads "<type>_elem2", e.g.
@@ -111,7 +111,7 @@ public class TargetPanel : MonoBehaviour {
 					levelTargetElement.isFirstTarget = true;
 				}
 					
-				levelTargetElements.Add(tempList[i], levelTargetElement);
+				levelTargetElements.Add(targetTypes[i], levelTargetElement);
 				Util.Log(levelTargetObj.transform.parent.gameObject.name.ToString() + "," + levelTargetObj.transform.parent.gameObject.name.ToString());
 			}
 		}
@@ -154,7 +154,7 @@ public class TargetPanel : MonoBehaviour {
 		ClearElement(isEditor, levelTarget4);
 		ClearElement(isEditor, levelTarget5);
 
-		this.tempList.Clear();
+		this.targetTypes.Clear();
 		this.levelTargetElements.Clear();
 	}
 
@@ -192,7 +192,7 @@ public class TargetPanel : MonoBehaviour {
 			// Only colors with a positive goal get an element. A goalValue of 0 or less adds
 			// nothing for that color.
 			if(goalValue > 0){
-				this.tempList.Add(FlowerTypeToGoalType(levelData.flowerGoals[i].colorType));
+				this.targetTypes.Add(FlowerTypeToGoalType(levelData.flowerGoals[i].colorType));
 			}
 		}
 	}
@@ -242,7 +242,7 @@ public class TargetPanel : MonoBehaviour {
 		// A maxComboValue of 0 or less means no combo goal. UpdateMaxCombos uses the same guard.
 		if(levelData.comboGoal.maxComboValue <= 0) return;
 
-		this.tempList.Add(LevelTargetElement.LevelTargetType.max_combo_target);
+		this.targetTypes.Add(LevelTargetElement.LevelTargetType.max_combo_target);
 	}
 
 	public void UpdateMaxCombos()
@@ -273,7 +273,7 @@ public class TargetPanel : MonoBehaviour {
 		// lineGoal.direction.
 		if(levelData.lineGoal.count <= 0) return;
 
-		this.tempList.Add(LevelTargetElement.LevelTargetType.max_flowers_target);
+		this.targetTypes.Add(LevelTargetElement.LevelTargetType.max_flowers_target);
 	}
 	
 	public void UpdateMaxFlowers()
@@ -301,7 +301,7 @@ public class TargetPanel : MonoBehaviour {
 		
 		if(levelData.lineGoal.direction <= 0) return;
 
-		this.tempList.Add(LevelTargetElement.LevelTargetType.max_lines_target);
+		this.targetTypes.Add(LevelTargetElement.LevelTargetType.max_lines_target);
 	}
 	
 	public void UpdateMaxLines()
@@ -330,7 +330,7 @@ public class TargetPanel : MonoBehaviour {
 		
 		if(!levelData.IsRemoveAllGrass) return;
 
-		this.tempList.Add(LevelTargetElement.LevelTargetType.remove_all_grass);
+		this.targetTypes.Add(LevelTargetElement.LevelTargetType.remove_all_grass);
 	}
 
 	public void UpdateRemoveAllGrass ()
@@ -360,7 +360,7 @@ public class TargetPanel : MonoBehaviour {
 		
 		if(!levelData.IsRemoveAllVine) return;
 
-		this.tempList.Add(LevelTargetElement.LevelTargetType.remove_all_vine);
+		this.targetTypes.Add(LevelTargetElement.LevelTargetType.remove_all_vine);
 	}
 	
 	public void UpdateRemoveAllVines ()
@@ -390,7 +390,7 @@ public class TargetPanel : MonoBehaviour {
 		
 		if(!levelData.IsRemoveAllthistle) return;
 		
-		this.tempList.Add(LevelTargetElement.LevelTargetType.remove_all_thistle);
+		this.targetTypes.Add(LevelTargetElement.LevelTargetType.remove_all_thistle);
 	}
 	
 	public void UpdateRemoveAllthistles ()
