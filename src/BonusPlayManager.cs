@@ -533,10 +533,10 @@ public class BonusPlayManager : MonoBehaviour
         yield return null;
     }
 
-    IEnumerator ChangeFlowerStateRoutine(List<Flower> changeGameCellList)
+    IEnumerator ChangeFlowerStateRoutine(List<Flower> changeFlowerList)
     {
-        Util.Log("Change flower list count is " + changeGameCellList.Count);
-        foreach (Flower f in changeGameCellList)
+        Util.Log("Change flower list count is " + changeFlowerList.Count);
+        foreach (Flower f in changeFlowerList)
         {
             Util.Log("change Flower : " + f.col + " " + f.row + " " + f.flowerKind + " " + f.colorType + " " + f.bonusType);
             GameCell cell = GamePlaySetting.gameBoard.GetCell(f.col, f.row);

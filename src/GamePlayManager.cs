@@ -1311,11 +1311,11 @@ public class GamePlayManager : MonoBehaviour
         yield return null;
     }
 
-    IEnumerator ChangeFlowerStateRoutine(List<Flower> changeGameCellList)
+    IEnumerator ChangeFlowerStateRoutine(List<Flower> changeFlowerList)
     {
-        Util.Log("Change flower list count is " + changeGameCellList.Count);
+        Util.Log("Change flower list count is " + changeFlowerList.Count);
 
-        foreach(Flower f in changeGameCellList)
+        foreach(Flower f in changeFlowerList)
         {
             Util.Log("change Flower : " + f.col + " " + f.row + " " + f.flowerKind + " " + f.colorType + " " + f.bonusType);
             GameCell cell = GamePlaySetting.gameBoard.GetCell(f.col, f.row);
