@@ -42,7 +42,7 @@ public class LevelDoor : MonoBehaviour {
 	{
 		if( sprite_renderer == null )
 		{
-			sprite_renderer = (SpriteRenderer)gameObject.GetComponent<SpriteRenderer>();
+			sprite_renderer = gameObject.GetComponent<SpriteRenderer>();
 		}
 		// Pressed tint. OnTouchUp restores white.
 		sprite_renderer.color = new Color( 0.21176471f, 0.4117647f, 0.09803922f);
@@ -52,7 +52,7 @@ public class LevelDoor : MonoBehaviour {
 	{
 		if( sprite_renderer == null )
 		{
-			sprite_renderer = (SpriteRenderer)gameObject.GetComponent<SpriteRenderer>();
+			sprite_renderer = gameObject.GetComponent<SpriteRenderer>();
 		}
 		
 		sprite_renderer.color = new Color( 1,1,1);

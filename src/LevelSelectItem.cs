@@ -174,11 +174,11 @@ public class LevelSelectItem : MonoBehaviour {
 	{	
 		isLocked = false;
 		UpdateItem();
-		GameObject effectPref = (GameObject) (GameObject)Instantiate( Resources.Load( "Prefabs/Particles/LevelUpParticlePrefab" ), Vector3.zero, Quaternion.identity);
-		effectPref.transform.parent = levelUpParticleParent.transform;
-		effectPref.transform.localPosition = Vector3.zero;
-		effectPref.transform.localScale = Vector3.one;
-		effectPref.transform.localRotation = Quaternion.identity;
+		GameObject effect = (GameObject)Instantiate( Resources.Load( "Prefabs/Particles/LevelUpParticlePrefab" ), Vector3.zero, Quaternion.identity);
+		effect.transform.parent = levelUpParticleParent.transform;
+		effect.transform.localPosition = Vector3.zero;
+		effect.transform.localScale = Vector3.one;
+		effect.transform.localRotation = Quaternion.identity;
 	}
 	
 	public void LockLevel()
