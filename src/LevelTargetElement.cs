@@ -126,10 +126,10 @@ public class LevelTargetElement : MonoBehaviour {
 		GameObject levelParticlePrefab = (GameObject)Resources.Load("Prefabs/Particles/complete_target_particle");
 		if (levelParticlePrefab != null && effectSlot != null)
 		{
-			GameObject pparticle = (GameObject)Instantiate(levelParticlePrefab);
-			pparticle.transform.position = effectSlot.transform.position;
-			pparticle.transform.localScale = Vector3.one;
-			pparticle.transform.localRotation = Quaternion.identity;
+			GameObject particle = (GameObject)Instantiate(levelParticlePrefab);
+			particle.transform.position = effectSlot.transform.position;
+			particle.transform.localScale = Vector3.one;
+			particle.transform.localRotation = Quaternion.identity;
 		}
 	}
 }
