@@ -127,8 +127,8 @@ public class PlayLevelDialog : MonoBehaviour
         yield return null;
 
         luckyTipObject.SetActive(true);
-        GameObject StemFlowerEffectPrefab = Resources.Load("Prefabs/Effect/LuckyEffect") as GameObject;
-        GameObject effectObject = Instantiate(StemFlowerEffectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject luckyEffectPrefab = Resources.Load("Prefabs/Effect/LuckyEffect") as GameObject;
+        GameObject effectObject = Instantiate(luckyEffectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
         effectObject.transform.parent = particleSlot.transform;
         // The effect is placed relative to particleSlot after parenting, and its world position at
         // spawn is overwritten.
