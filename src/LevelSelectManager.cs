@@ -154,8 +154,8 @@ public class LevelSelectManager : MonoBehaviour
 	
 	void MoveScrollScreen(Vector3 pos) 
 	{
-		Vector3 pos1 = Camera.main.transform.localPosition;
-		Vector3 oldPos = pos1;
+		Vector3 camPos = Camera.main.transform.localPosition;
+		Vector3 oldCamPos = camPos;
 		
 		// The camera's centre is clamped so its top edge never passes topRange and its lowest
 		// centre sits a quarter of the view height below the origin, plus 0.1. Example with
@@ -163,59 +163,59 @@ public class LevelSelectManager : MonoBehaviour
 		float topRangePos = topRange.localPosition.y - Camera.main.orthographicSize;
 		float bottomRangePos = -Camera.main.orthographicSize / 4 + 0.1f;
 						
-		pos1.y = pos.y;
+		camPos.y = pos.y;
 		
-		pos1.y = Mathf.Clamp(pos1.y, bottomRangePos, topRangePos);
+		camPos.y = Mathf.Clamp(camPos.y, bottomRangePos, topRangePos);
 			
-		// Translating by the difference moves only along y, because x and z of pos1 are left as
+		// Translating by the difference moves only along y, because x and z of camPos are left as
 		// the camera already had them.
-		Camera.main.transform.Translate(pos1 - oldPos);
+		Camera.main.transform.Translate(camPos - oldCamPos);
 	}
 	
 	void ScrollByScreen(Vector3 diff) 
 	{
-		Vector3 pos1 = Camera.main.transform.localPosition;
-		Vector3 oldPos = pos1;
+		Vector3 camPos = Camera.main.transform.localPosition;
+		Vector3 oldCamPos = camPos;
 		
 		float topRangePos = topRange.localPosition.y - Camera.main.orthographicSize;
 		float bottomRangePos = -Camera.main.orthographicSize / 4 + 0.1f;
 						
 		// The 0.013 factor converts screen pixels into world units; the sign is flipped so
 		// dragging upwards moves the camera down the map.
-		pos1.y -= diff.y * 0.013f;
+		camPos.y -= diff.y * 0.013f;
 		
 		
-		pos1.y = Mathf.Clamp(pos1.y, bottomRangePos, topRangePos);
+		camPos.y = Mathf.Clamp(camPos.y, bottomRangePos, topRangePos);
 			
-		Camera.main.transform.Translate(pos1 - oldPos);
+		Camera.main.transform.Translate(camPos - oldCamPos);
 	}
 	
 	void ScrollByScreen(float diff) 
 	{
 		
-		Vector3 pos1 = Camera.main.transform.localPosition;
-		Vector3 oldPos = pos1;
+		Vector3 camPos = Camera.main.transform.localPosition;
+		Vector3 oldCamPos = camPos;
 		
 		float topRangePos = topRange.localPosition.y - Camera.main.orthographicSize;
 		float bottomRangePos = -Camera.main.orthographicSize / 4 + 0.1f;
 						
-		pos1.y -= diff * 0.013f;
+		camPos.y -= diff * 0.013f;
 		
-		pos1.y = Mathf.Clamp(pos1.y, bottomRangePos, topRangePos);
+		camPos.y = Mathf.Clamp(camPos.y, bottomRangePos, topRangePos);
 		
-		Camera.main.transform.Translate(pos1 - oldPos);
+		Camera.main.transform.Translate(camPos - oldCamPos);
 	}
 	
 	public void InitCamera() {
-		Vector3 pos1 = Camera.main.transform.localPosition;
+		Vector3 camPos = Camera.main.transform.localPosition;
 		
 		float topRangePos = topRange.localPosition.y - Camera.main.orthographicSize;
 		float bottomRangePos = -Camera.main.orthographicSize / 4 + 0.1f;
 		
 		// The map opens at its lowest point, the same limit the scroll clamp uses.
-		pos1.y = bottomRangePos;
+		camPos.y = bottomRangePos;
 		
-		Camera.main.transform.localPosition = pos1;
+		Camera.main.transform.localPosition = camPos;
 	}
 	
 	public void LoadMusic() {
@@ -687,7 +687,7 @@ public class LevelSelectManager : MonoBehaviour
 		}
 	}
 	
-	public void OnSelectBonusLevel(int level) {
+	public void OnSelectBonusLevel(int packNum) {
 		if(GameSetting.heart <= 0) {
 			ShowBuyHeartDialog();
 			return;
@@ -697,7 +697,7 @@ public class LevelSelectManager : MonoBehaviour
 		// the bonus scene.
 		LevelManager.Instance().levelData = null;
 		GamePlaySetting.ResetGamePlayInformation();
-		LevelManager.Instance().LoadBonusLevelData(level);
+		LevelManager.Instance().LoadBonusLevelData(packNum);
 		SoundManager.PlaySound(0);
 		
 		GamePlaySetting.isUsedBoost = false;
