@@ -38,7 +38,7 @@ public class StartSceneManager : MonoBehaviour
 
 		UpdateSoundCheck();
 
-		SoundManager.PlayMusic( 0, true);
+		SoundManager.PlayMusic( (int)SoundIndex.MusicIdx.background_music, true);
 
 		SetupHandler ( );
 	}
@@ -109,7 +109,7 @@ public class StartSceneManager : MonoBehaviour
 			return;
 		}
 		
-		SoundManager.PlaySound( 0 );
+		SoundManager.PlaySound( (int)SoundIndex.SoundIdx.click_soundeffect );
 
 		quitDialog.SetActive( true );
 	}
@@ -125,7 +125,7 @@ public class StartSceneManager : MonoBehaviour
 			return;
 		}
 		
-		SoundManager.PlaySound( 0 );
+		SoundManager.PlaySound( (int)SoundIndex.SoundIdx.click_soundeffect );
 
 		Singleton<StartAppAdManager>.Instance.ExitGame ();
 	}
@@ -141,7 +141,7 @@ public class StartSceneManager : MonoBehaviour
 			return;
 		}
 		
-		SoundManager.PlaySound( 0 );
+		SoundManager.PlaySound( (int)SoundIndex.SoundIdx.click_soundeffect );
 		
 		quitDialog.SetActive( false );
 	}
@@ -157,7 +157,7 @@ public class StartSceneManager : MonoBehaviour
 			return;
 		}
 
-		SoundManager.PlaySound( 0 );
+		SoundManager.PlaySound( (int)SoundIndex.SoundIdx.click_soundeffect );
 
 		helpDialog.OpenHelpDialog ();
 	}
@@ -192,7 +192,7 @@ public class StartSceneManager : MonoBehaviour
 		SoundManager.MuteMusic( musicMuteButton.value );
 		GameSetting.MuteMusic (	musicMuteButton.value	);
 
-		SoundManager.PlaySound	(	0	);
+		SoundManager.PlaySound	(	(int)SoundIndex.SoundIdx.click_soundeffect	);
 
 		Singleton<GameManager>.Instance.isDisableLevelSelect	=	false;
 	}
@@ -215,7 +215,7 @@ public class StartSceneManager : MonoBehaviour
 		SoundManager.MuteSound(	soundMuteButton.value	);
 		GameSetting.MuteSound(	soundMuteButton.value	);
 
-		SoundManager.PlaySound	(	0	);
+		SoundManager.PlaySound	(	(int)SoundIndex.SoundIdx.click_soundeffect	);
 
 		Singleton<GameManager>.Instance.isDisableLevelSelect	=	false;
 	}
@@ -242,7 +242,7 @@ public class StartSceneManager : MonoBehaviour
 		{
 			loginScreen.gameObject.SetActive(true);
 			
-			SoundManager.PlaySound(0);
+			SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 
 			Singleton<GameManager>.Instance.isDisableLevelSelect	=	false;
 
