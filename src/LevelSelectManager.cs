@@ -222,11 +222,11 @@ public class LevelSelectManager : MonoBehaviour
 		UpdateSoundCheck();
 		// Index 0 is the map track, so any other track still playing is stopped before switching,
 		// and the index is recorded so the next screen can do the same.
-		if(GameSetting.background_sound_index != 0) {
+		if(GameSetting.background_sound_index != (int)SoundIndex.MusicIdx.background_music) {
 			SoundManager.StopMusic(GameSetting.background_sound_index);
 		}
-		SoundManager.PlayMusic(0, true);
-		GameSetting.background_sound_index = 0;
+		SoundManager.PlayMusic((int)SoundIndex.MusicIdx.background_music, true);
+		GameSetting.background_sound_index = (int)SoundIndex.MusicIdx.background_music;
 	}
 
 	public void OnTouchProcess()
@@ -676,7 +676,7 @@ public class LevelSelectManager : MonoBehaviour
 		Singleton<RuleManager>.Instance.Initialize();
 		Singleton<RuleManager>.Instance.LoadLevel(GameSetting.curLevel, false);
 		if(LevelManager.Instance().levelData != null) {
-			SoundManager.PlaySound(0);
+			SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 			
 			GamePlaySetting.isUsedBoost = false;
 			
@@ -698,7 +698,7 @@ public class LevelSelectManager : MonoBehaviour
 		LevelManager.Instance().levelData = null;
 		GamePlaySetting.ResetGamePlayInformation();
 		LevelManager.Instance().LoadBonusLevelData(packNum);
-		SoundManager.PlaySound(0);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 		
 		GamePlaySetting.isUsedBoost = false;
 		
@@ -711,7 +711,7 @@ public class LevelSelectManager : MonoBehaviour
 	public void OnBackButton() {
 		if(!Singleton<GameManager>.Instance.isDisableLevelSelect) {
 			Singleton<GameManager>.Instance.isDisableLevelSelect = true;
-			SoundManager.PlaySound(0);
+			SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 			Singleton<GameManager>.Instance.LoadScene(string.Empty, "StartScene");
 		}
 	}
@@ -739,7 +739,7 @@ public class LevelSelectManager : MonoBehaviour
 			GameSetting.curLevel = LevelManager.Instance().levelData.level;
 		}
 		Singleton<GameManager>.Instance.LoseHeart();
-		SoundManager.PlaySound(0);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 		Singleton<GameManager>.Instance.isDisableLevelSelect = false;
 		levelSelectDialog.HideDialog();
 		Application.LoadLevel("PlayScene");	
@@ -769,7 +769,7 @@ public class LevelSelectManager : MonoBehaviour
 			yield return null;
 		}
 		Singleton<AdmobManager>.Instance.HideAdmobBanner();
-		SoundManager.PlaySound(0);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 		
 		Singleton<GameManager>.Instance.OnPlayGame();
 	}
@@ -789,7 +789,7 @@ public class LevelSelectManager : MonoBehaviour
 	}
 	
 	public void OnCloseLevelSelectDlg() {
-		SoundManager.PlaySound(0);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 		levelSelectDialog.HideDialog();
 	}
 	
@@ -833,7 +833,7 @@ public class LevelSelectManager : MonoBehaviour
 	
 	public void OnCloseBuyHeartDialog() {
 		Singleton<GameManager>.Instance.isDisableLevelSelect = false;
-		SoundManager.PlaySound(0);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 		buyHeartDialog.HideDialog();
 	}
 	
@@ -841,7 +841,7 @@ public class LevelSelectManager : MonoBehaviour
 		if(Singleton<GameManager>.Instance.isDisableLevelSelect) {
 			return;
 		}
-		SoundManager.PlaySound(0);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 		buyHeartDialog.ShowDialog();
 	}
 	
@@ -849,7 +849,7 @@ public class LevelSelectManager : MonoBehaviour
 		if(Singleton<GameManager>.Instance.isDisableLevelSelect) {
 			return;
 		}
-		SoundManager.PlaySound(0);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 		inboxDialog.ShowDialog();
 	}
 
@@ -867,7 +867,7 @@ public class LevelSelectManager : MonoBehaviour
 			return;
 		}
 			
-		SoundManager.PlaySound(0);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 
 		purchaseCoinDialog.ShowDialog();
 		Singleton<GameManager>.Instance.isDisableLevelSelect = true;
@@ -878,7 +878,7 @@ public class LevelSelectManager : MonoBehaviour
 			return;
 		}
 		
-		SoundManager.PlaySound(0);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 
 		purchaseDiamondDialog.ShowDialog();
 		Singleton<GameManager>.Instance.isDisableLevelSelect = true;
@@ -888,7 +888,7 @@ public class LevelSelectManager : MonoBehaviour
 		if(Singleton<GameManager>.Instance.isDisableLevelSelect) {
 			return;
 		}
-		SoundManager.PlaySound(0);
+		SoundManager.PlaySound((int)SoundIndex.SoundIdx.click_soundeffect);
 		
 		Singleton<FacebookManager>.Instance.InviteFriendWithMe();
 		Singleton<GameManager>.Instance.isDisableLevelSelect = true;
