@@ -125,9 +125,7 @@ public class GameManager : Singleton<GameManager> {
 	/// </summary>
 	public string GetPrefixeString()
 	{
-		string prefix_string = GUEST_PREFIX;
-
-		return prefix_string;
+		return GUEST_PREFIX;
 	}
 
 
@@ -172,8 +170,8 @@ public class GameManager : Singleton<GameManager> {
 
 		// Package holding maxLevel, with N as MAX_LEVELS_IN_PACKAGE: levels 1..N give 1 and level
 		// N+1 gives 2. maxPackage only ever grows here.
-		int l_count = (GameSetting.maxLevel - 1) / GameSetting.MAX_LEVELS_IN_PACKAGE + 1;
-		if(l_count > GameSetting.maxPackage) GameSetting.maxPackage = l_count;
+		int levelPackage = (GameSetting.maxLevel - 1) / GameSetting.MAX_LEVELS_IN_PACKAGE + 1;
+		if(levelPackage > GameSetting.maxPackage) GameSetting.maxPackage = levelPackage;
 
 		GameSetting.curLevel = PlayerPrefs.GetInt(prefix_string + CUR_LEVEL, 1);
 
@@ -192,8 +190,7 @@ public class GameManager : Singleton<GameManager> {
 		// An unparsable stored time falls back to now, restarting the heart refill clock.
 		try
 		{
-			DateTime tmp_time = Convert.ToDateTime(last_time);
-			GameSetting.loseTime =  tmp_time;
+			GameSetting.loseTime =  Convert.ToDateTime(last_time);
 		}
 		catch(Exception e)
 		{
@@ -209,8 +206,8 @@ public class GameManager : Singleton<GameManager> {
 		string prefix_string = GetPrefixeString();
 
 		// Same package recompute as on load, so a stored maxPackage never lags behind maxLevel.
-		int l_count = (GameSetting.maxLevel - 1) / GameSetting.MAX_LEVELS_IN_PACKAGE + 1;
-		if(l_count > GameSetting.maxPackage) GameSetting.maxPackage = l_count;
+		int levelPackage = (GameSetting.maxLevel - 1) / GameSetting.MAX_LEVELS_IN_PACKAGE + 1;
+		if(levelPackage > GameSetting.maxPackage) GameSetting.maxPackage = levelPackage;
 
 		PlayerPrefs.SetInt(prefix_string + MAX_PACKAGE, GameSetting.maxPackage);
 		PlayerPrefs.SetInt(prefix_string + MAX_LEVEL, GameSetting.maxLevel);
@@ -511,7 +508,7 @@ public class GameManager : Singleton<GameManager> {
 		}
 
 		// Losing a heart from full starts the refill clock now.
-		if(GameSetting.heart >= 5 )
+		if(GameSetting.heart >= GameManager.MAX_HEART_COUNT )
 			GameSetting.loseTime = DateTime.Now;
 
 		GameSetting.heart -- ;
@@ -564,10 +561,10 @@ public class GameManager : Singleton<GameManager> {
 		remainTime = GameManager.HEART_UPDATETIME - remainTime;
 		
 		// The first value holds whole minutes and the second whole seconds of the remaining time.
-		int second = (remainTime / 60000) % 60;
-		int millisecond = (remainTime / 1000) % 60;
+		int minute = (remainTime / 60000) % 60;
+		int second = (remainTime / 1000) % 60;
 		
-		desc = string.Format("{0:00}:{1:00}", second, millisecond);
+		desc = string.Format("{0:00}:{1:00}", minute, second);
 
 		return desc;
 	}
