@@ -197,15 +197,15 @@ public class FacebookManager : Singleton<FacebookManager>
 			
 		Util.Log("----------- get friend's information from my server. --- " + GameSetting.friendInfoList.Count);
 		
-		List<object> array = new List<object>();
+		List<object> friendIds = new List<object>();
 		foreach(KeyValuePair<string, FriendInfo> pair in GameSetting.friendInfoList)
 		{
 			FriendInfo friendInfo = pair.Value;			
-			Dictionary<string,object> array_item = new Dictionary<string, object>();			
-			array_item.Add("id", pair.Key);
-			array.Add(array_item);
+			Dictionary<string,object> friendId = new Dictionary<string, object>();			
+			friendId.Add("id", pair.Key);
+			friendIds.Add(friendId);
 		}
-		jsonData = Json.Serialize(array);
+		jsonData = Json.Serialize(friendIds);
 		Util.Log_FB ( jsonData );
 		isWaitingFlags["get_friend_info"] = true;
 		StartCoroutine(ServerManager.Instance.GetUserInfoList(jsonData,ServerGetFriendInfo));
@@ -708,13 +708,13 @@ public class FacebookManager : Singleton<FacebookManager>
 			isWaitingFlags["check_inbox"] = false;
 			return;
 		}
-		List<object> array = Json.Deserialize(result) as List<object>;	
+		List<object> messages = Json.Deserialize(result) as List<object>;	
 		messageIds.Clear();
-		if(array != null)
+		if(messages != null)
 		{
-			for(int i=0;i<array.Count;i++)
+			for(int i=0;i<messages.Count;i++)
 			{
-				Dictionary<string,object> item = (Dictionary<string,object>)array[i];	
+				Dictionary<string,object> item = (Dictionary<string,object>)messages[i];	
 				Util.Log( "id :" + item["id"]);										
 				Util.Log( "type :" + item["type"]);										
 				Util.Log( "from_id :" + item["from_id"]);										
@@ -776,8 +776,8 @@ public class FacebookManager : Singleton<FacebookManager>
 		
 		if(responseObject.TryGetValue("picture",out obj))
 		{
-			var array = obj as Dictionary<string,object>;						
-			var dataObj = array["data"] as Dictionary<string,object>;			
+			var picture = obj as Dictionary<string,object>;						
+			var dataObj = picture["data"] as Dictionary<string,object>;			
 			string pictureURL = (string)dataObj["url"];			
 			result["picture"] = pictureURL;
 		}
@@ -835,10 +835,10 @@ public class FacebookManager : Singleton<FacebookManager>
 	public static string DeserializePictureURLObject(object pictureObj)
 	{
 		var picture = (Dictionary<string,object>)((Dictionary<string,object>)pictureObj)["data"];
-		object urlH;
-		if(picture.TryGetValue("url",out urlH))
+		object url;
+		if(picture.TryGetValue("url",out url))
 		{
-			return (string)urlH;
+			return (string)url;
 		}
 		return null;
 	}
@@ -909,8 +909,8 @@ public class FacebookManager : Singleton<FacebookManager>
 			
 			if(friend.TryGetValue("picture",out obj))
 			{
-				var array = obj as Dictionary<string,object>;						
-				var dataObj = array["data"] as Dictionary<string,object>;			
+				var picture = obj as Dictionary<string,object>;						
+				var dataObj = picture["data"] as Dictionary<string,object>;			
 				friendInfo.user_photo_url = (string)dataObj["url"];				
 			}					
 		}
@@ -923,25 +923,24 @@ public class FacebookManager : Singleton<FacebookManager>
 	
 	private string CreateLoginRegisterJsonData()
 	{
-		string json = string.Empty;
 		Dictionary<string, object> arrayItem;
 		
-		Dictionary<string,object> array = new Dictionary<string,object>();
-		array.Add("id",GameSetting.user_id);
-		array.Add("email",GameSetting.user_email);
-		array.Add("max_level",GameSetting.maxLevel);
+		Dictionary<string,object> user = new Dictionary<string,object>();
+		user.Add("id",GameSetting.user_id);
+		user.Add("email",GameSetting.user_email);
+		user.Add("max_level",GameSetting.maxLevel);
 		
 		List<object> list_records = new List<object>();
 		
 			for(int i=1;i<=GameSetting.maxLevel;i++)
 			{
-				LevelPlayRecord p = GameSetting.GetRecordedData(i);
+				LevelPlayRecord record = GameSetting.GetRecordedData(i);
 				arrayItem = new Dictionary<string, object>();
-				if(p != null)
+				if(record != null)
 				{
 		    		arrayItem.Add("level",i.ToString());
-		    		arrayItem.Add("score",p.score);
-					arrayItem.Add("star",p.star);
+		    		arrayItem.Add("score",record.score);
+					arrayItem.Add("star",record.star);
 		    		list_records.Add(arrayItem);				
 				}
 				else
@@ -952,7 +951,7 @@ public class FacebookManager : Singleton<FacebookManager>
 		    		list_records.Add(arrayItem);	
 				}
 			}	
-		array.Add("records",list_records);		
+		user.Add("records",list_records);		
 		
 		List<object> list_inventory = new List<object>();
 		for(int i=0;i<11;i++)
@@ -976,7 +975,7 @@ public class FacebookManager : Singleton<FacebookManager>
 		arrayItem.Add("count",GameSetting.diamond.ToString());
 		list_inventory.Add(arrayItem);
 		
-		array.Add("inven",list_inventory);
+		user.Add("inven",list_inventory);
 		
 		// achievement
 		List<object> list_achievements = new List<object>();
@@ -988,11 +987,9 @@ public class FacebookManager : Singleton<FacebookManager>
 				arrayItem.Add("status","1");
 		    	list_achievements.Add(arrayItem);
 			}	
-		array.Add("achieve",list_achievements);		
+		user.Add("achieve",list_achievements);		
 
-		json = Json.Serialize(array);	
-		
-		return json;	
+		return Json.Serialize(user);
 	}
 	
 	public void ServerLoginCallback(string result)
@@ -1139,11 +1136,10 @@ public class FacebookManager : Singleton<FacebookManager>
 	
 	public string CreateUpdateItemJsonData()
 	{
-		string json = string.Empty;
 		Dictionary<string, object> arrayItem;
-		Dictionary<string,object> array = new Dictionary<string,object>();
+		Dictionary<string,object> user = new Dictionary<string,object>();
 		
-		array.Add("id",GameSetting.user_id);
+		user.Add("id",GameSetting.user_id);
 		List<object> list_inventory = new List<object>();
 		for(int i=0;i<11;i++)
 		{
@@ -1166,11 +1162,9 @@ public class FacebookManager : Singleton<FacebookManager>
 		arrayItem.Add("count",GameSetting.diamond.ToString());
 		list_inventory.Add(arrayItem);
 		
-		array.Add("inven",list_inventory);
+		user.Add("inven",list_inventory);
 
-		json = Json.Serialize(array);
-		
-		return json;
+		return Json.Serialize(user);
 	}
 	
 	// Multiple Request - Friend Selector - getting direct or any
