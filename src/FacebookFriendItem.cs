@@ -17,30 +17,30 @@ public class FacebookFriendItem : MonoBehaviour {
 	
 	void UserPhotoUpdated(Texture userPhotoTexture)
 	{
-		UITexture texture2D = transform.Find("user_icon").GetComponent<UITexture>();
+		UITexture userIcon = transform.Find("user_icon").GetComponent<UITexture>();
 		
 		Texture2D photoTexture = userPhotoTexture as Texture2D;
 		if(photoTexture == null)
 		{
-			texture2D.mainTexture = (Texture)((Texture2D)Resources.Load("Images/LevelPack/UserPhoto") as Texture2D);
+			userIcon.mainTexture = (Texture2D)Resources.Load("Images/LevelPack/UserPhoto");
 		}
 		else
 		{
-			texture2D.mainTexture = (Texture)photoTexture;
+			userIcon.mainTexture = photoTexture;
 		}
 		
 	}
 	
 	public void SetFriendInfo(FriendInfo friendInfo)
 	{
-		UITexture texture2D = transform.Find("user_icon").GetComponent<UITexture>();
+		UITexture userIcon = transform.Find("user_icon").GetComponent<UITexture>();
 		if (friendInfo.user_photo_texture == null)
 		{
-			texture2D.mainTexture = (Texture)((Texture2D)Resources.Load("Images/LevelPack/UserPhoto") as Texture2D);
+			userIcon.mainTexture = (Texture2D)Resources.Load("Images/LevelPack/UserPhoto");
 		}
 		else
 		{
-			texture2D.mainTexture = friendInfo.user_photo_texture;
+			userIcon.mainTexture = friendInfo.user_photo_texture;
 		}
 		
 		friendInfo.PhotTextureUpdated += UserPhotoUpdated;

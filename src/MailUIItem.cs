@@ -19,16 +19,16 @@ public class MailUIItem : MonoBehaviour {
 	
 	void UserPhotoUpdated(Texture userPhotoTexture)
 	{
-		UITexture texture2D = transform.Find("user_icon").GetComponent<UITexture>();
+		UITexture userIcon = transform.Find("user_icon").GetComponent<UITexture>();
 		
 		Texture2D photoTexture = userPhotoTexture as Texture2D;
 		if(photoTexture == null)
 		{
-			texture2D.mainTexture = (Texture)((Texture2D)Resources.Load("Images/LevelPack/UserPhoto") as Texture2D);
+			userIcon.mainTexture = (Texture2D)Resources.Load("Images/LevelPack/UserPhoto");
 		}
 		else
 		{
-			texture2D.mainTexture = (Texture)photoTexture;
+			userIcon.mainTexture = photoTexture;
 		}
 		
 	}
@@ -37,25 +37,25 @@ public class MailUIItem : MonoBehaviour {
 	{
 		this.MailInfo = MailInfo;
 		UILabel infoLabel = transform.Find("user_info").GetComponent<UILabel>();
-		UILabel mesageLabel = transform.Find("user_message").GetComponent<UILabel>();
+		UILabel messageLabel = transform.Find("user_message").GetComponent<UILabel>();
 		UIToggle checkbox = transform.Find("Toggle").GetComponent<UIToggle>();
 		
-		UITexture texture2D = transform.Find("user_icon").GetComponent<UITexture>();
+		UITexture userIcon = transform.Find("user_icon").GetComponent<UITexture>();
 		
-		FriendInfo friednInfo;
-		if(GameSetting.friendInfoList.TryGetValue(MailInfo.from, out friednInfo))
+		FriendInfo senderInfo;
+		if(GameSetting.friendInfoList.TryGetValue(MailInfo.from, out senderInfo))
 		{
-			if (friednInfo.user_photo_texture == null)
+			if (senderInfo.user_photo_texture == null)
 			{
-				texture2D.mainTexture = (Texture)((Texture2D)Resources.Load("Images/LevelPack/UserPhoto") as Texture2D);
+				userIcon.mainTexture = (Texture2D)Resources.Load("Images/LevelPack/UserPhoto");
 			}
 			else
 			{
-				texture2D.mainTexture = friednInfo.user_photo_texture;
+				userIcon.mainTexture = senderInfo.user_photo_texture;
 			}
-			friednInfo.PhotTextureUpdated += UserPhotoUpdated;
+			senderInfo.PhotTextureUpdated += UserPhotoUpdated;
 			
-			this.friendInfo = friednInfo;
+			this.friendInfo = senderInfo;
 		}
 		
 		if(MailInfo.type == GameMail.MailType.request_heart)
@@ -67,7 +67,7 @@ public class MailUIItem : MonoBehaviour {
 			infoLabel.text = "You got help!";
 		}
 		
-		mesageLabel.text = MailInfo.text;
+		messageLabel.text = MailInfo.text;
 		checkbox.value = false;
 	}
 	
