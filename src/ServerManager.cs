@@ -68,15 +68,15 @@ public class ServerManager : Singleton<ServerManager>
 		}	 
     }
     
-    public void ParseUserInfo(Dictionary<string, object> obj)
+    public void ParseUserInfo(Dictionary<string, object> userInfo)
     {
-        Util.Log("id:" + obj["id"].ToString());
+        Util.Log("id:" + userInfo["id"].ToString());
 
-        string max_level = obj["max_level"].ToString();
+        string max_level = userInfo["max_level"].ToString();
         Util.Log("max_level:" + max_level);
 
         //records
-        List<object> records = (List<object>)obj["records"];
+        List<object> records = (List<object>)userInfo["records"];
 
         Util.Log("---------- Records: ------------");
         for (int i = 0; i < records.Count; ++i)
@@ -88,18 +88,18 @@ public class ServerManager : Singleton<ServerManager>
         }
 
         //invens
-        List<object> inven = (List<object>)obj["inven"];
+        List<object> inven = (List<object>)userInfo["inven"];
 
         Util.Log("---------- Inven: ------------");
         for (int i = 0; i < inven.Count; ++i)
         {
-            Dictionary<string, object> in_ven = (Dictionary<string, object>)inven[i];
-            Util.Log("name:" + in_ven["name"].ToString());
-            Util.Log("count:" + in_ven["count"].ToString());
+            Dictionary<string, object> item = (Dictionary<string, object>)inven[i];
+            Util.Log("name:" + item["name"].ToString());
+            Util.Log("count:" + item["count"].ToString());
         }
 
         //achievements
-        List<object> achieve = (List<object>)obj["achieve"];
+        List<object> achieve = (List<object>)userInfo["achieve"];
 
         Util.Log("---------- achieve: ------------");
         for (int i = 0; i < achieve.Count; ++i)
@@ -210,7 +210,6 @@ public class ServerManager : Singleton<ServerManager>
 
     public IEnumerator SendMessage(string type, string from_id, string[] to_ids, int count, string text, ServerManagerDelegate callback)
     {
-        string jsonData = string.Empty;
         Dictionary<string, object> node = new Dictionary<string, object>();
         node.Add("type", type);
         node.Add("from_id", from_id);
@@ -228,7 +227,7 @@ public class ServerManager : Singleton<ServerManager>
         node.Add("count", count);
         node.Add("text", text);
 
-        jsonData = Json.Serialize(node);
+        string jsonData = Json.Serialize(node);
 
         WWWForm form = new WWWForm();
         form.AddField("type", "Message");
