@@ -80,8 +80,6 @@ public class ServerTest : MonoBehaviour
 	// friend list test
 	void GetUserInfoTest()
 	{
-		string jsonData = string.Empty;
-		
 		List<object> jsonList = new List<object>();
 		
 		// Ids 0 to 9 are added as numbers, unlike the string ids used elsewhere in this harness.
@@ -94,7 +92,7 @@ public class ServerTest : MonoBehaviour
 			jsonList.Add(id);
 		}
 		
-		jsonData = Json.Serialize(jsonList);
+		string jsonData = Json.Serialize(jsonList);
 		
 		StartCoroutine(Singleton<ServerManager>.Instance.GetUserInfoList(jsonData, FriendListCallBack));
 	}
@@ -103,13 +101,13 @@ public class ServerTest : MonoBehaviour
 	{
 		// Expects a JSON array of user objects; a reply that is not an array gives null and the
 		// loop then throws.
-		List<object> jsonMsgTmp = Json.Deserialize(result) as List<object>;
+		List<object> users = Json.Deserialize(result) as List<object>;
 		
-		for (int i = 0; i < jsonMsgTmp.Count; i++)
+		for (int i = 0; i < users.Count; i++)
 		{
-			Dictionary<string, object> jsonMsg = (Dictionary<string, object>)jsonMsgTmp[i];
+			Dictionary<string, object> user = (Dictionary<string, object>)users[i];
 
-			Singleton<ServerManager>.Instance.ParseUserInfo(jsonMsg);
+			Singleton<ServerManager>.Instance.ParseUserInfo(user);
 		}
 	}		
 		
@@ -126,8 +124,6 @@ public class ServerTest : MonoBehaviour
 
 	string CreateUpdateItemTestJsonData()
 	{
-		string jsonData = string.Empty;
-		
 		Dictionary<string, object> user = new Dictionary<string, object>();
 		
 		user.Add("id", "5");
@@ -144,9 +140,7 @@ public class ServerTest : MonoBehaviour
 		user.Add("inven", jsonItem);
 		
 		// convert to JSON string
-		jsonData = Json.Serialize(user);
-		
-		return jsonData;		
+		return Json.Serialize(user);
 	}
 		
 	void UpdateRecordTest()
@@ -162,8 +156,6 @@ public class ServerTest : MonoBehaviour
 
 	string CreateUpdateRecordTestJsonData()
 	{
-		string jsonData = string.Empty;
-		
 		Dictionary<string, object> user = new Dictionary<string, object>();
 		
 		user.Add("id", "5");
@@ -183,9 +175,7 @@ public class ServerTest : MonoBehaviour
 		user.Add("records", jsonRecord);
 		
 		// convert to JSON string
-		jsonData = Json.Serialize(user);
-		
-		return jsonData;
+		return Json.Serialize(user);
 	}
 	
 	void Login_Register_Test()
@@ -217,8 +207,6 @@ public class ServerTest : MonoBehaviour
 
 	string CreateLoginRegisterJsonData()
 	{
-		string jsonData = string.Empty;
-		
 		Dictionary<string, object> user = new Dictionary<string, object>();
 		
 		user.Add("id", "10");
@@ -268,7 +256,7 @@ public class ServerTest : MonoBehaviour
 		user.Add("achieve", jsonAchieve);
 
 		// convert to JSON string
-		jsonData = Json.Serialize(user);
+		string jsonData = Json.Serialize(user);
 		
 		Debug.Log("jsonData: " + jsonData);
 		
