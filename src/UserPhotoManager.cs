@@ -43,10 +43,8 @@ public class UserPhotoManager : MonoBehaviour {
 		Rect rcImg	= new Rect(0, 0,my_texture.width, my_texture.height);   
 		// The pivot is normalized. A 64-pixel texture gives 0.5 (the centre), and a 128-pixel one
 		// gives 64 / 128 * 0.5 = 0.25.
-		Vector2 center = new Vector2((64.0f / (float)my_texture.width) * 0.5f, (64.0f / (float)my_texture.height) * 0.5f);
-		Sprite temp_sp = Sprite.Create(my_texture, rcImg, center);
-		
-		user_photo.sprite = temp_sp;
+		Vector2 center = new Vector2((64.0f / my_texture.width) * 0.5f, (64.0f / my_texture.height) * 0.5f);
+		user_photo.sprite = Sprite.Create(my_texture, rcImg, center);
 	}
 
 	public void LoadUserPhoto (Vector3 pos, FriendInfo userInfo, bool isShow = true)
@@ -60,10 +58,8 @@ public class UserPhotoManager : MonoBehaviour {
 		}
 
 		Rect rcImg	= new Rect(0, 0,my_texture.width, my_texture.height);   
-		Vector2 center = new Vector2((64.0f / (float)my_texture.width) * 0.5f, (64.0f / (float)my_texture.height) * 0.5f);
-		Sprite temp_sp = Sprite.Create(my_texture, rcImg, center);
-
-		user_photo.sprite = temp_sp;
+		Vector2 center = new Vector2((64.0f / my_texture.width) * 0.5f, (64.0f / my_texture.height) * 0.5f);
+		user_photo.sprite = Sprite.Create(my_texture, rcImg, center);
 
 		// Later texture changes replace the sprite through UserPhotoUpdated.
 		userInfo.PhotTextureUpdated += UserPhotoUpdated;
