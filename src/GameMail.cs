@@ -43,15 +43,14 @@ public class GameMail
 	public static GameMail.MailType StringToMailType(string type_string)
 	{
 		GameMail.MailType result = GameMail.MailType.request_heart;
-		string text = type_string;
-		if (text != null)
+		if (type_string != null)
 		{
-			if (text == "heartrequest")
+			if (type_string == "heartrequest")
 			{
 				result = GameMail.MailType.request_heart;
 				return result;
 			}
-			if (text == "heartsend")
+			if (type_string == "heartsend")
 			{
 				result = GameMail.MailType.send_heart;
 				return result;
