@@ -954,7 +954,7 @@ public class FacebookManager : Singleton<FacebookManager>
 		user.Add("records",list_records);		
 		
 		List<object> list_inventory = new List<object>();
-		for(int i=0;i<11;i++)
+		for(int i=0;i<(int)GameItem.ItemType.item_max;i++)
 		{
 			GameItem item = null;
 			if(GameSetting.owned_items.ContainsKey(i))
@@ -1141,7 +1141,7 @@ public class FacebookManager : Singleton<FacebookManager>
 		
 		user.Add("id",GameSetting.user_id);
 		List<object> list_inventory = new List<object>();
-		for(int i=0;i<11;i++)
+		for(int i=0;i<(int)GameItem.ItemType.item_max;i++)
 		{
 			GameItem item = null;
 			if(GameSetting.owned_items.ContainsKey(i))

@@ -452,7 +452,7 @@ public class GameManager : Singleton<GameManager> {
 		string prefix_string = GetPrefixeString();
 
 		// Scans keys 0 to 10 and skips absent ones, so only owned item types are written.
-		for(int i = 0; i < 11; i ++)
+		for(int i = 0; i < (int)GameItem.ItemType.item_max; i ++)
 		{
 			GameItem item = null;
 			if(GameSetting.owned_items.ContainsKey(i))
